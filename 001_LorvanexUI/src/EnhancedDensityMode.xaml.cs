@@ -1,0 +1,25 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Lorvanex.UI
+{
+    /// <summary>
+    /// Interaction logic for EnhancedDensityMode.xaml
+    /// </summary>
+    public partial class EnhancedDensityMode : UserControl
+    {
+        public EnhancedDensityMode()
+        {
+            InitializeComponent();
+        }
+
+        private void cbxEdmEnabled_Click(object sender, RoutedEventArgs e)
+        {
+            // The toggle is sent to the first system and, when the second system is shown, to the
+            // second as well. Both share the single cbxEdmEnabled value.
+            MainWindow._MainWindow.ToggleButtonClick(MainWindow._MainWindow.arc.cbxEdmEnabled, "cbxedmenabled", x => MainWindow._MainWindow.arc.cbxEdmEnabled = x);
+            if (MainWindow._MainWindow.arc.System2Visible == Visibility.Visible)
+                MainWindow._MainWindow.ToggleButtonClick(MainWindow._MainWindow.arc.cbxEdmEnabled, "cbxedmenabled2", x => MainWindow._MainWindow.arc.cbxEdmEnabled = x);
+        }
+    }
+}

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using System.Windows.Controls;
+
+namespace Lorvanex.UI {
+    /// <summary>
+    /// Holds one instance of every plot control for the view's lifetime; selecting a plot only
+    /// swaps Content, so a control keeps its state when shown again.
+    /// </summary>
+    public class GraphWindowNewVM : INotifyPropertyChanged {
+        private readonly List<UserControl> controlsList;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        // Index of each control in controlsList
+        enum ControlIndex {
+            Chirp_CH1 = 0,
+            Chirp_CH2 = 1,
+            Cw_CH1 = 2,
+            Cw_CH2 = 3,
+            Corr_CH1 = 4,
+            Corr_CH2 = 5,
+            LiveData = 6,
+            SC_CH1 = 7,
+            SC_CH2 = 8,
+            OC_CH1 = 9,
+            OC_CH2 = 10,
+            PattQual_CH1 = 11,
+            PattQual_CH2 = 12,
+            Histogram = 13,
+        }
+
+        public GraphWindowNewVM() {
+            // The hard-coded indices in the selector methods depend on this order; ControlIndex
+            // lists the same positions.
+            controlsList = new List<UserControl> {
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Chirp_CH1},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Chirp_CH2},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Cw_CH1},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Cw_CH2},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Corr_CH1},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Corr_CH2},
+
+                new LiveDataPlotControl(),
+
+                // FP signals
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Sig_unfilt_CH1},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Sig_unfilt_CH2},
+
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Sig_filt_CH1},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Sig_filt_CH2},
+
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Corr_FP_CH1},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Corr_FP_CH2},
+
+                new HistogramDashboard(){SignalType = SignalHandler.SignalType.Histogram},
+            };
+        }
+
+        private UserControl content;
+
+        /// <summary>
+        /// Null until the first selector call, so the content area starts empty. The setter
+        /// notifies even when the same control is assigned again.
+        /// </summary>
+        public UserControl Content {
+            get => content;
+
+            set {
+                content = value;
+                NotifyPropertyChanged(nameof(Content));
+            }
+        }
+
+        /// <summary>
+        /// Any channel_number other than 1 selects channel 2, e.g. 0 or 3 both give index 3.
+        /// </summary>
+        public void Cw(int channel_number) {
+            Content = controlsList[ channel_number == 1 ? 2 : 3 ];
+        }
+
+        public void Chirp(int channel_number) {
+            Content = controlsList[channel_number == 1 ? 0 : 1];
+        }
+
+        public void Corr(int channel_number) {
+            Content = controlsList[channel_number == 1 ? 4 : 5];
+        }
+
+        /// <summary>
+        /// SC, OC and PattQual show the Sig_unfilt, Sig_filt and Corr_FP signals respectively.
+        /// </summary>
+        public void SC(int channel_number) {
+            Content = controlsList[channel_number == 1 ? 7 : 8];
+        }
+
+        public void OC(int channel_number) {
+            Content = controlsList[channel_number == 1 ? 9 : 10];
+        }
+
+        public void PattQual(int channel_number) {
+            Content = controlsList[channel_number == 1 ? 11 : 12];
+        }
+
+        public void LiveData() {
+            Content = controlsList[6];
+        }
+
+        public void Histogram() {
+            Content = controlsList[13];
+        }
+
+        protected virtual void OnPropertyChanged(string propertyName) =>
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+
+        private void NotifyPropertyChanged([CallerMemberName] string caller = "") {
+            // Raise the PropertyChanged event, passing the name of the property whose value has changed.
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(caller));
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Lorvanex.Utils
+{
+    public class Errors
+    {
+        public static void Log(Exception err)
+        {
+            return;
+        }
+    }
+}
