@@ -1,5 +1,4 @@
 using Lorvanex.Utils;
-using Lorvanex.Utils.CommonElements;
 using System;
 using System.IO;
 using System.IO.Ports;
@@ -146,16 +145,16 @@ namespace Lorvanex.UI
             units = FGM160Funcs.ReadRegisterValues("cbVelocityUnit", 7, logger, out bTemp, out sTemp);
             float[] unitCCValues = new float[7] { 1f, 1f, 1f, 1f, 1f, 1f, 1f };
             logger.LogLine("Set correct units for CC", true);
-            FGM160Funcs.WriteAndCheckRegisters("cbVelocityUnit", 7, unitCCValues, logger, out bTemp, out sTemp);
+            FGM160Funcs.WriteAndCheckRegisters("cbVelocityUnit", 7, unitCCValues, logger, out bTemp, out sTemp, CommsManager.Instance);
 
             logger.LogLine("Read and save alarm limits for backup", true);
             alarm1 = FGM160Funcs.ReadRegisterValues("tbalarmsfvmax", 6, logger, out bTemp, out sTemp);
             alarm2 = FGM160Funcs.ReadRegisterValues("tbalarmspressmax", 4, logger, out bTemp, out sTemp);
             logger.LogLine("Set correct alarm limits for CC", true);
             float[] alarm1CC = new float[] { 100, 0, 600, 250, 70, 70 };
-            FGM160Funcs.WriteAndCheckRegisters("tbalarmsfvmax", 6, alarm1CC, logger, out bTemp, out sTemp);
+            FGM160Funcs.WriteAndCheckRegisters("tbalarmsfvmax", 6, alarm1CC, logger, out bTemp, out sTemp, CommsManager.Instance);
             float[] alarm2CC = new float[] { 21, 0, 400, 200 };
-            FGM160Funcs.WriteAndCheckRegisters("tbalarmspressmax", 4, alarm2CC, logger, out bTemp, out sTemp);
+            FGM160Funcs.WriteAndCheckRegisters("tbalarmspressmax", 4, alarm2CC, logger, out bTemp, out sTemp, CommsManager.Instance);
             logger.LogLine("Preprocedure end", true);
 
             // Gives the meter two seconds after the register writes before CC parameters are read.
@@ -173,19 +172,19 @@ namespace Lorvanex.UI
             // that case the current registers are left as they are.
             if (units != null)
             {
-                FGM160Funcs.WriteAndCheckRegisters("cbVelocityUnit", 7, units, logger, out bTemp, out sTemp);
+                FGM160Funcs.WriteAndCheckRegisters("cbVelocityUnit", 7, units, logger, out bTemp, out sTemp, CommsManager.Instance);
             }
             logger.LogLine("Set alarm limits from backup", true);
             if (alarm1 != null)
             {
-                FGM160Funcs.WriteAndCheckRegisters("tbalarmsfvmax", 6, alarm1, logger, out bTemp, out sTemp);
+                FGM160Funcs.WriteAndCheckRegisters("tbalarmsfvmax", 6, alarm1, logger, out bTemp, out sTemp, CommsManager.Instance);
             }
             if (alarm2 != null)
             {
-                FGM160Funcs.WriteAndCheckRegisters("tbalarmspressmax", 4, alarm2, logger, out bTemp, out sTemp);
+                FGM160Funcs.WriteAndCheckRegisters("tbalarmspressmax", 4, alarm2, logger, out bTemp, out sTemp, CommsManager.Instance);
             }
             logger.LogLine("Turn off CC", true);
-            FGM160Funcs.WriteAndCheckRegisters("cbxCCenabled", 1, new float[] { 0 }, logger, out bTemp, out sTemp);
+            FGM160Funcs.WriteAndCheckRegisters("cbxCCenabled", 1, new float[] { 0 }, logger, out bTemp, out sTemp, CommsManager.Instance);
 
             // Runs on a worker thread, so the start buttons are re-enabled through the Dispatcher.
             // Both are disabled on click, which keeps the two stages from running at once and

@@ -69,7 +69,7 @@ public partial class Calibration
 
     private CalibrationBoxZeroCalibration parent;
     private RadButton assignedButton;
-    private Lorvanex.Utils.Logger logger;
+    private Logger logger;
     private string[] calibrationAndOtherCalboxData;
     private bool result;
 
@@ -77,7 +77,7 @@ public partial class Calibration
     /// Must be called before user input arrives: it supplies the logger that the handlers use. The
     /// sender must be a RadButton, since it is cast and later recolored.
     /// </summary>
-    internal void Show(object sender, Lorvanex.Utils.Logger logger)
+    internal void Show(object sender, Logger logger)
     {
         this.Visibility = Visibility.Visible;
         this.assignedButton = (RadButton)sender;
@@ -686,7 +686,7 @@ public partial class Calibration
     /// against the device. wasSuccessful is true only if the port opened, the read succeeded, both
     /// saves succeeded and both verifications passed.
     /// </summary>
-    private void DownloadCalibrationResultsAndEnvData(string outputPath1, string outputPath2, int numberOfTries, Lorvanex.Utils.Logger logger, out bool wasSuccessful, out string logText)
+    private void DownloadCalibrationResultsAndEnvData(string outputPath1, string outputPath2, int numberOfTries, Logger logger, out bool wasSuccessful, out string logText)
     {
         logText = "";
         wasSuccessful = true;

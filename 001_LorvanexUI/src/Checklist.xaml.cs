@@ -1,5 +1,3 @@
-using Lorvanex.Controls.Fgm160;
-using Lorvanex.FileLogger;
 using System;
 using System.Diagnostics;
 using System.Reflection;

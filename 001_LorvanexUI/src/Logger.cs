@@ -43,8 +43,16 @@ namespace Lorvanex.UI
             LogLine("Log file path changed, new log file path: " + _logFilePath);
         }
 
-        public void LogLine(string line, bool timestamp = true)
+        /// <summary>
+        /// isDevInfoVisible marks a line as development information: it is written to the file as
+        /// usual and also shown in the debugger output.
+        /// </summary>
+        public void LogLine(string line, bool timestamp = true, bool isDevInfoVisible = false)
         {
+            if (isDevInfoVisible)
+            {
+                System.Diagnostics.Debug.WriteLine(line);
+            }
             // Uses the 12-hour "hh" with no AM/PM marker, so morning and evening entries carry the
             // same clock text.
             string d = DateTime.Now.ToString("yyyy.MM.dd_hh-mm-ss");

@@ -1,4 +1,3 @@
-using Lorvanex.Komunikace;
 using Lorvanex.Utils;
 using System;
 using System.ComponentModel;
@@ -6,7 +5,6 @@ using System.IO;
 using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
-using static Lorvanex.UI.DownloadFgmData2;
 
 namespace Lorvanex.UI
 {
