@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using Lorvanex.UI;
+using Xunit;
+
+namespace Lorvanex.Tests
+{
+    public class CalBoxTests
+    {
+        // StateMemory.CreateFile and AddParameter show a MessageBox on failure, so they cannot run
+        // without WPF; the file is written here as CreateFile and AddParameter write it.
+        [Fact]
+        public void StateFileGivesBackTheSessionFoldersAndValues()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "calboxstate-" + Guid.NewGuid());
+            Directory.CreateDirectory(dir);
+            string file = Path.Combine(dir, "state.txt");
+            File.WriteAllText(file, "outputFolderTemp@C:\\app\\Temp\\20240101_101010\\\r\n" +
+                                    "outputFolder@D:\\site\\\r\n" +
+                                    "cableLength@12.5@calibration@float\r\n" +
+                                    "cableLength@20@calibration@float\r\n");
+            var state = new StateMemory(new Logger(Path.Combine(dir, "log.txt")), dir);
+            state.SetFilePath(file);
+
+            // "outputFolder" is also found in the temp line; the later line must win.
+            Assert.Equal("D:\\site\\", state.GetOutputFolderPath());
+            Assert.Equal("C:\\app\\Temp\\20240101_101010\\", state.GetTempFolderPath());
+            Assert.Equal(20, state.GetParameterValueFloat("cableLength", "calibration", "float"));
+            Assert.Equal(-1, state.GetParameterValueDouble("cableLength", "other", "float"));
+            Directory.Delete(dir, true);
+        }
+    }
+}
