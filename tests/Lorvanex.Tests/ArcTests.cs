@@ -63,5 +63,18 @@ namespace Lorvanex.Tests
             arc.VelocityUnitValue = -1;
             Assert.Equal("", arc.FlowVelocityUnit);
         }
+
+        [Fact]
+        public void ShippedDemoFilesLoad()
+        {
+            var dir = Path.GetDirectoryName(typeof(Arc).Assembly.Location);
+            var arc = new Arc().Deserialize(Path.Combine(dir, "Demo_System_State.ufm"));
+            Assert.Equal(3, arc.SystemConfiguration);
+            Assert.Equal("m/s", arc.FlowVelocityUnit);
+
+            var rows = File.ReadAllLines(Path.Combine(dir, "DemoDashboardData.csv"));
+            for (int i = 1; i < rows.Length; i++) DemoDashboardData.FromCsv(rows[i]);
+            Assert.True(rows.Length > 1);
+        }
     }
 }
