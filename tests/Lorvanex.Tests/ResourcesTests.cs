@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Threading;
 using Lorvanex.UI.Properties;
 using Xunit;
 
@@ -12,6 +14,26 @@ namespace Lorvanex.Tests
         {
             Assert.False(string.IsNullOrEmpty(Resources.LogIn));
             Assert.False(string.IsNullOrEmpty(Resources.LoginFormMessage5));
+        }
+
+        // MainWindow.CheckForPreferredLanguage sets the UI culture from currentCulture.info; the
+        // login title then comes from that culture's satellite assembly.
+        [Theory]
+        [InlineData("es", "Iniciar sesión")]
+        [InlineData("fr-FR", "Connexion")]
+        [InlineData("ru-RU", "Вход")]
+        public void LoginTitleComesInTheChosenLanguage(string culture, string expected)
+        {
+            var before = Thread.CurrentThread.CurrentUICulture;
+            try
+            {
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo(culture);
+                Assert.Equal(expected, Resources.LogIn);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentUICulture = before;
+            }
         }
     }
 }
