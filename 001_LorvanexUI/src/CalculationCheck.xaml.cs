@@ -36,14 +36,18 @@ namespace Lorvanex.UI
                 MainWindow._MainWindow.UserKeyDown(sender, ((TextBox)sender).Name);
         }
 
+        /// <summary>
+        /// The enable is a plain bool in the view model, so the "unknown" state of a pending or
+        /// failed write shows as off.
+        /// </summary>
         private void cbxCCenabled_Click(object sender, RoutedEventArgs e)
         {
-            MainWindow._MainWindow.ToggleButtonClick(MainWindow._MainWindow.arc.CbxCCenabled, "cbxCCenabled", x => MainWindow._MainWindow.arc.CbxCCenabled = x);
+            MainWindow._MainWindow.ToggleButtonClick(MainWindow._MainWindow.arc.CbxCCenabled, "cbxCCenabled", x => MainWindow._MainWindow.arc.CbxCCenabled = x == true);
         }
 
         private void cbxCCenabled2_Click(object sender, RoutedEventArgs e)
         {
-            MainWindow._MainWindow.ToggleButtonClick(MainWindow._MainWindow.arc.CbxCCenabled2, "cbxCCenabled2", x => MainWindow._MainWindow.arc.CbxCCenabled2 = x);
+            MainWindow._MainWindow.ToggleButtonClick(MainWindow._MainWindow.arc.CbxCCenabled2, "cbxCCenabled2", x => MainWindow._MainWindow.arc.CbxCCenabled2 = x == true);
         }
 
         // *****************************************************************************
@@ -57,7 +61,7 @@ namespace Lorvanex.UI
             MainWindow._MainWindow.arc.TbCWmeasdn = "";
             MainWindow._MainWindow.arc.TbCCpressure = "";
             MainWindow._MainWindow.arc.TbCCtemperature = "";
-            MainWindow._MainWindow.arc.CbxCCenabled = null;
+            MainWindow._MainWindow.arc.CbxCCenabled = false;
 
             MainWindow._MainWindow.arc.Tbchirpmeasup2 = "";
             MainWindow._MainWindow.arc.Tbchirpmeasdn2 = "";
@@ -65,7 +69,7 @@ namespace Lorvanex.UI
             MainWindow._MainWindow.arc.TbCWmeasdn2 = "";
             MainWindow._MainWindow.arc.TbCCpressure2 = "";
             MainWindow._MainWindow.arc.TbCCtemperature2 = "";
-            MainWindow._MainWindow.arc.CbxCCenabled2 = null;
+            MainWindow._MainWindow.arc.CbxCCenabled2 = false;
         }
 
         /// <summary>
