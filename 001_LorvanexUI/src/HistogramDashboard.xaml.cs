@@ -12,7 +12,7 @@ namespace Lorvanex.UI
     /// </summary>
     public partial class HistogramDashboard : UserControl
     {
-        public SignalHandler.SignalType SignalType = SignalHandler.SignalType.ECG;
+        public SignalHandler.SignalType SignalType = SignalHandler.SignalType.Histogram;
 
         #region Constructor
         public HistogramDashboard()

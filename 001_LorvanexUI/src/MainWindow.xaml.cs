@@ -1023,7 +1023,7 @@ namespace Lorvanex.UI
                             HealthCheckUserControl.Visibility = Visibility.Visible;
                             HealthCheckUserControl.SetupScreen();
                         }
-                        else if (arc.License.HealthCheckMode == License.HealthCheckModes.None)
+                        else if (arc.License.HealthCheckMode == License.HealthCheckModes.No)
                         {
                             MessageBox.Show("Current license does not include this feature.");
                         }
@@ -1053,7 +1053,7 @@ namespace Lorvanex.UI
                             CalibrationBoxZeroCalibrationUserControl.SetupScreen();
 
                         }
-                        else if (arc.License.CalboxMode == License.CalboxModes.None)
+                        else if (arc.License.CalboxMode == License.CalboxModes.No)
                         {
                             MessageBox.Show("Current license does not include this feature.");
                         }

@@ -1,5 +1,4 @@
 using Lorvanex.Utils;
-using SignalHandler;
 using System;
 using System.Windows;
 using System.Windows.Input;
@@ -9,7 +8,6 @@ using Telerik.Windows.Controls.ChartView;
 using Telerik.Charting;
 using Telerik.Windows.Controls;
 using System.Windows.Media;
-using Lorvanex.UI.Charts;
 
 namespace Lorvanex.UI
 {

@@ -539,7 +539,7 @@ namespace Lorvanex.UI
             // closing call at the end. These must stay balanced.
             int analysisStart = CommsManager.Instance.AnalyzeComStart();
             MainWindow._MainWindow.arc.IsBlinking = true;
-            CommsManager.Instance.TextInformation(BitArray.DoWork);
+            CommsManager.Instance.TextInformation(1);
             {
                 cmdHeader = CommsManager.Instance.GetModbuxCmdPfx("UartPrintoutSelected", 3, 1, -1);
                 // A single-register read expects a 9-byte reply, with the float at offset 3. If
@@ -585,7 +585,7 @@ namespace Lorvanex.UI
             }
             // Clears the busy indicator only after all three reads have finished.
             MainWindow._MainWindow.arc.IsBlinking = false;
-            CommsManager.Instance.TextInformation(BitArray.NoWork);
+            CommsManager.Instance.TextInformation(0);
             CommsManager.Instance.AnalyzeComEnd(analysisStart);
         }
 

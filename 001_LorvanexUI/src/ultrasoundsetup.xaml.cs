@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using Lorvanex.ViewModels;
 using Lorvanex.Utils;
 using System.ComponentModel;
 using System.Diagnostics;
