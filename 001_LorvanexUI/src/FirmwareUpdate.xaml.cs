@@ -127,6 +127,11 @@ namespace Lorvanex.UI
             SelectFile(FirmwareType.PT);
         }
 
+        private void btnUploadLX_Click(object sender, RoutedEventArgs e)
+        {
+            new Views.Modals.UploadLXFirmware { Owner = Window.GetWindow(this) }.ShowDialog();
+        }
+
         private void SelectFile(FirmwareType firmwareType)
         {
             // Data logging is switched off while a file is chosen and set back on at 205.
