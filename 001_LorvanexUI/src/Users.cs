@@ -38,6 +38,23 @@ namespace Lorvanex.UI
             return true;
         }
 
+        /// <summary>
+        /// Checks the entries of the AddNewUser dialog and stores the user. Returns null when the
+        /// user was created, otherwise the text that tells why the entries were refused: no user
+        /// name, no password, or a confirmation that differs from the password.
+        /// </summary>
+        public static string CheckAndCreateUser(string username, string password, string confirmPassword, License.AccessLevels accessLevel)
+        {
+            if (string.IsNullOrWhiteSpace(username))
+                return Properties.Resources.AddNewUserMessage1;
+            if (string.IsNullOrEmpty(password))
+                return Properties.Resources.AddNewUserMessage2;
+            if (password != confirmPassword)
+                return Properties.Resources.AddNewUserMessage3;
+            CreateUser(username, password, accessLevel);
+            return null;
+        }
+
         public static List<UserDetails> ListOfUsers()
         {
             var list = new List<UserDetails>();

@@ -14,7 +14,7 @@ namespace Lorvanex.Tests
     {
         // Users.ListOfUsers shows a MessageBox on failure, so it cannot run without WPF; the login
         // check of LoginForm.AreCredentialsCorrect is repeated here over the stored, encrypted rows.
-        private static bool CredentialsCorrect(string userName, string password)
+        internal static bool CredentialsCorrect(string userName, string password)
         {
             using (var conn = new SQLiteConnection("Data Source=" + DataLayer.databaseFile + ";Version=3;"))
             {
