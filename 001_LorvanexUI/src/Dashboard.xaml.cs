@@ -12,7 +12,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using Lorvanex.UI.Modbus;
 using System.Collections.ObjectModel;
 using Telerik.Windows.Controls;
 
