@@ -1013,7 +1013,7 @@ namespace Lorvanex.UI
                             throw;
                         }
 
-                        // A mode other than Yes or None does nothing.
+                        // A mode other than Yes or No does nothing.
                         if (arc.License.HealthCheckMode == License.HealthCheckModes.Yes)
                         {
 
@@ -1023,7 +1023,7 @@ namespace Lorvanex.UI
                             HealthCheckUserControl.Visibility = Visibility.Visible;
                             HealthCheckUserControl.SetupScreen();
                         }
-                        else if (arc.License.HealthCheckMode == License.HealthCheckModes.None)
+                        else if (arc.License.HealthCheckMode == License.HealthCheckModes.No)
                         {
                             MessageBox.Show("Current license does not include this feature.");
                         }
@@ -1042,7 +1042,7 @@ namespace Lorvanex.UI
                             throw;
                         }
 
-                        // As with Health Check, a mode other than Yes or None does nothing.
+                        // As with Health Check, a mode other than Yes or No does nothing.
                         if (arc.License.CalboxMode == License.CalboxModes.Yes)
                         {
 
@@ -1053,7 +1053,7 @@ namespace Lorvanex.UI
                             CalibrationBoxZeroCalibrationUserControl.SetupScreen();
 
                         }
-                        else if (arc.License.CalboxMode == License.CalboxModes.None)
+                        else if (arc.License.CalboxMode == License.CalboxModes.No)
                         {
                             MessageBox.Show("Current license does not include this feature.");
                         }
