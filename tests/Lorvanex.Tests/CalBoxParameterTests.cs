@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Lorvanex.UI;
@@ -6,6 +7,14 @@ using Xunit;
 
 namespace Lorvanex.Tests
 {
+    // The transfer test uses CommsManager.InstanceCalBox, which MeterLinkTests also uses, so this
+    // collection runs after the parallel ones.
+    [CollectionDefinition("Zero Cal Box link", DisableParallelization = true)]
+    public class ZeroCalBoxLinkCollection
+    {
+    }
+
+    [Collection("Zero Cal Box link")]
     public class CalBoxParameterTests
     {
         private static CalibrationCalBox NewCalbox()
@@ -62,6 +71,31 @@ namespace Lorvanex.Tests
             var fgm = calbox.GetFgmParametersFromText("iChirp_f0;82\r\niChirp_dir;-1\r\nbroken line\r\niTransType;x\r\n");
             Assert.Equal(new[] { "iChirp_f0", "iChirp_dir" }, fgm.Select(p => p.name));
             Assert.Equal(-1f, fgm[1].value);
+        }
+
+        // A value from the meter outside its limits is not sent to the box as it is: mode 1 sends
+        // the maximum and mode 0 the minimum; a value inside them goes unchanged.
+        [Fact]
+        public void ValueOutsideItsLimitsIsNotSentToTheBox()
+        {
+            Process sim = MeterSimFixture.Start("COM73", "--calbox");
+            var calbox = NewCalbox();
+            try
+            {
+                calbox.calBoxComPort.PortName = "COM73";
+                calbox.GetLimitsParametersFromText("@calboxRegistersLimits;start\niCW_Ampl;0;15;1\niChirp_Ampl;0;15;0\niCW_f0;0;100;1\n@calboxRegistersLimits;end\n");
+                calbox.parametersFromFgm = calbox.GetFgmParametersFromText("iCW_Ampl;20\niChirp_Ampl;-3\niCW_f0;68\n");
+
+                Assert.True(calbox.TransferValuesFromFgmToCalbox());
+                Assert.Equal(15f, calbox.calBoxComPort.Verify("iCW_Ampl", 3, 1, 0f));
+                Assert.Equal(0f, calbox.calBoxComPort.Verify("iChirp_Ampl", 3, 1, 0f));
+                Assert.Equal(68f, calbox.calBoxComPort.Verify("iCW_f0", 3, 1, 0f));
+            }
+            finally
+            {
+                calbox.calBoxComPort.ClosePort();
+                MeterSimFixture.Stop(sim, "COM73");
+            }
         }
     }
 }
