@@ -457,7 +457,7 @@ namespace Lorvanex.UI
             // The guide is looked up next to the executing assembly; Process.Start throws if the
             // file is missing or no program is registered for PDF files.
             string manualPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\Views\CalibrationBox\Manuals\" + "Quickstart_calcCheck.pdf";
-            System.Diagnostics.Process.Start(manualPath);
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(manualPath) { UseShellExecute = true });
             string fileName = Path.GetFileName(manualPath);
             logger.LogLine("Quickstart guide " + fileName + " opened", true);
         }

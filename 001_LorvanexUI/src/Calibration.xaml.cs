@@ -1102,7 +1102,7 @@ public partial class Calibration
     {
         string manualFullPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + $"\\Views\\CalibrationBox\\Manuals\\Quickstart_calibration.pdf";
 
-        Process.Start(manualFullPath);
+        Process.Start(new ProcessStartInfo(manualFullPath) { UseShellExecute = true });
 
         string manualNameFull = Path.GetFileName(manualFullPath);
         this.logger.LogLine("Quickstart guide " + manualNameFull + " opened");
@@ -1120,7 +1120,7 @@ public partial class Calibration
     {
         string manualFullPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + $"\\Views\\CalibrationBox\\Manuals\\FirstStageTroubleshoot.pdf";
 
-        Process.Start(manualFullPath);
+        Process.Start(new ProcessStartInfo(manualFullPath) { UseShellExecute = true });
 
         string manualNameFull = Path.GetFileName(manualFullPath);
         this.logger.LogLine("Manual " + manualNameFull + " opened");
@@ -1130,7 +1130,7 @@ public partial class Calibration
     {
         string manualFullPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + $"\\Views\\CalibrationBox\\Manuals\\SecondStageTroubleshoot.pdf";
 
-        Process.Start(manualFullPath);
+        Process.Start(new ProcessStartInfo(manualFullPath) { UseShellExecute = true });
 
         string manualNameFull = Path.GetFileName(manualFullPath);
         this.logger.LogLine("Manual " + manualNameFull + " opened");
@@ -1140,7 +1140,7 @@ public partial class Calibration
     {
         string manualFullPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + $"\\Views\\CalibrationBox\\Manuals\\ThirdStageTroubleshoot.pdf";
 
-        Process.Start(manualFullPath);
+        Process.Start(new ProcessStartInfo(manualFullPath) { UseShellExecute = true });
 
         string manualNameFull = Path.GetFileName(manualFullPath);
         this.logger.LogLine("Manual " + manualNameFull + " opened");

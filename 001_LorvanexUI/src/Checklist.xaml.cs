@@ -247,7 +247,7 @@ namespace Lorvanex.UI
             // the PDF with the default handler and throws if the file or a handler is missing, in
             // which case nothing is logged.
             string manual = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Views\\CalibrationBox\\Manuals\\Manual1.pdf";
-            Process.Start(manual);
+            Process.Start(new ProcessStartInfo(manual) { UseShellExecute = true });
             var fileName = System.IO.Path.GetFileName(manual);
             this.logger.LogLine("Manual " + fileName + " opened", true);
         }
@@ -255,7 +255,7 @@ namespace Lorvanex.UI
         private void rhbText2_Click(object sender, RoutedEventArgs e)
         {
             string manual = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Views\\CalibrationBox\\Manuals\\Manual2.pdf";
-            Process.Start(manual);
+            Process.Start(new ProcessStartInfo(manual) { UseShellExecute = true });
             var fileName = System.IO.Path.GetFileName(manual);
             this.logger.LogLine("Manual " + fileName + " opened", true);
         }
@@ -263,7 +263,7 @@ namespace Lorvanex.UI
         private void rhbText3_Click(object sender, RoutedEventArgs e)
         {
             string manual = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Views\\CalibrationBox\\Manuals\\Manual3.pdf";
-            Process.Start(manual);
+            Process.Start(new ProcessStartInfo(manual) { UseShellExecute = true });
             var fileName = System.IO.Path.GetFileName(manual);
             this.logger.LogLine("Manual " + fileName + " opened", true);
         }
@@ -351,7 +351,7 @@ namespace Lorvanex.UI
         private void rhbText6_Click(object sender, RoutedEventArgs e)
         {
             string manual = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Views\\CalibrationBox\\Manuals\\Manual6.pdf";
-            Process.Start(manual);
+            Process.Start(new ProcessStartInfo(manual) { UseShellExecute = true });
             var fileName = System.IO.Path.GetFileName(manual);
             this.logger.LogLine("Manual " + fileName + " opened", true);
         }
@@ -359,7 +359,7 @@ namespace Lorvanex.UI
         private void rhbText11_Click(object sender, RoutedEventArgs e)
         {
             string manual = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Views\\CalibrationBox\\Manuals\\Manual11.pdf";
-            Process.Start(manual);
+            Process.Start(new ProcessStartInfo(manual) { UseShellExecute = true });
             var fileName = System.IO.Path.GetFileName(manual);
             this.logger.LogLine("Manual " + fileName + " opened", true);
         }
@@ -367,7 +367,7 @@ namespace Lorvanex.UI
         private void rhbText12_Click(object sender, RoutedEventArgs e)
         {
             string manual = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Views\\CalibrationBox\\Manuals\\Manual12.pdf";
-            Process.Start(manual);
+            Process.Start(new ProcessStartInfo(manual) { UseShellExecute = true });
             var fileName = System.IO.Path.GetFileName(manual);
             this.logger.LogLine("Manual " + fileName + " opened", true);
         }
@@ -375,7 +375,7 @@ namespace Lorvanex.UI
         private void rhbText13_Click(object sender, RoutedEventArgs e)
         {
             string manual = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Views\\CalibrationBox\\Manuals\\Manual13.pdf";
-            Process.Start(manual);
+            Process.Start(new ProcessStartInfo(manual) { UseShellExecute = true });
             var fileName = System.IO.Path.GetFileName(manual);
             this.logger.LogLine("Manual " + fileName + " opened", true);
         }
@@ -383,7 +383,7 @@ namespace Lorvanex.UI
         private void rhbText14_Click(object sender, RoutedEventArgs e)
         {
             string manual = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Views\\CalibrationBox\\Manuals\\Manual14.pdf";
-            Process.Start(manual);
+            Process.Start(new ProcessStartInfo(manual) { UseShellExecute = true });
             var fileName = System.IO.Path.GetFileName(manual);
             this.logger.LogLine("Manual " + fileName + " opened", true);
         }
@@ -391,7 +391,7 @@ namespace Lorvanex.UI
         private void rhbText15_Click(object sender, RoutedEventArgs e)
         {
             string manual = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Views\\CalibrationBox\\Manuals\\Manual15.pdf";
-            Process.Start(manual);
+            Process.Start(new ProcessStartInfo(manual) { UseShellExecute = true });
             var fileName = System.IO.Path.GetFileName(manual);
             this.logger.LogLine("Manual " + fileName + " opened", true);
         }
@@ -399,7 +399,7 @@ namespace Lorvanex.UI
         private void rhbText16_Click(object sender, RoutedEventArgs e)
         {
             string manual = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Views\\CalibrationBox\\Manuals\\Manual16.pdf";
-            Process.Start(manual);
+            Process.Start(new ProcessStartInfo(manual) { UseShellExecute = true });
             var fileName = System.IO.Path.GetFileName(manual);
             this.logger.LogLine("Manual " + fileName + " opened", true);
         }
@@ -498,7 +498,7 @@ namespace Lorvanex.UI
         private void rhbManual_Click(object sender, RoutedEventArgs e)
         {
             string manual = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Views\\CalibrationBox\\Manuals\\Quickstart_checklist.pdf";
-            Process.Start(manual);
+            Process.Start(new ProcessStartInfo(manual) { UseShellExecute = true });
             var fileName = System.IO.Path.GetFileName(manual);
             this.logger.LogLine("Quickstart guide " + fileName + " opened", true);
         }
@@ -506,7 +506,7 @@ namespace Lorvanex.UI
         private void rhbText4Info_Click(object sender, RoutedEventArgs e)
         {
             string manual = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Views\\CalibrationBox\\Manuals\\Manual4.pdf";
-            Process.Start(manual);
+            Process.Start(new ProcessStartInfo(manual) { UseShellExecute = true });
             var fileName = System.IO.Path.GetFileName(manual);
             this.logger.LogLine("Manual " + fileName + " opened", true);
 
@@ -516,7 +516,7 @@ namespace Lorvanex.UI
         private void rhbText5Info_Click(object sender, RoutedEventArgs e)
         {
             string manual = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Views\\CalibrationBox\\Manuals\\Manual5.pdf";
-            Process.Start(manual);
+            Process.Start(new ProcessStartInfo(manual) { UseShellExecute = true });
             var fileName = System.IO.Path.GetFileName(manual);
             this.logger.LogLine("Manual " + fileName + " opened", true);
 

@@ -1116,7 +1116,7 @@ namespace Lorvanex.UI
                             // MessageBox is shown from the worker thread. That thread has no owner
                             // window, so the box is not modal to the dashboard.
                             MessageBox.Show(Lorvanex.UI.Properties.Resources.DashboardSaveMessage1);
-                            System.Diagnostics.Process.Start(fName);
+                            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(fName) { UseShellExecute = true });
                         }
                         else
                         {

@@ -196,7 +196,7 @@ namespace Lorvanex.UI
                     MainWindow._MainWindow.arc.LoaderVisibility = "Collapsed";
                     // Opens the new CSV with the program Windows associates with .csv files. This
                     // runs on the worker thread before the list refresh below.
-                    System.Diagnostics.Process.Start(filepath);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(filepath) { UseShellExecute = true });
 
                     // The ListBox belongs to the UI thread, so it is updated through the
                     // dispatcher rather than from DoWork.
@@ -1679,7 +1679,7 @@ namespace Lorvanex.UI
 
                         MainWindow._MainWindow.arc.LoaderVisibility = "Collapsed";
                         MainWindow._MainWindow.arc.IsBlinking = false;
-                        System.Diagnostics.Process.Start(filepath);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(filepath) { UseShellExecute = true });
 
                         System.Windows.Application.Current.Dispatcher.Invoke(new System.Action(() =>
                         {
@@ -1719,7 +1719,7 @@ namespace Lorvanex.UI
                 // built. In that case the user is told and the list is reloaded.
                 if (File.Exists(logFileFolderPath + selectedItem))
                 {
-                    System.Diagnostics.Process.Start(logFileFolderPath + selectedItem);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(logFileFolderPath + selectedItem) { UseShellExecute = true });
                 }
                 else
                 {
@@ -1735,7 +1735,7 @@ namespace Lorvanex.UI
             // shows it in a file browser window.
             if (Directory.Exists(logFileFolderPath))
             {
-                System.Diagnostics.Process.Start(logFileFolderPath);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(logFileFolderPath) { UseShellExecute = true });
             }
             else
             {

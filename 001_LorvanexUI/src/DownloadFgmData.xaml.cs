@@ -594,7 +594,7 @@ namespace Lorvanex.UI
             string sourcePath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Views\\CalibrationBox\\Manuals\\Quickstart_downloadFgmData.pdf";
             // Opens the PDF with the program associated with it in the shell. Throws if the file
             // is missing under the Manuals folder beside the assembly.
-            Process.Start(sourcePath);
+            Process.Start(new ProcessStartInfo(sourcePath) { UseShellExecute = true });
 
             string quikstartName = Path.GetFileName(sourcePath);
             logger.LogLine("Quickstart guide " + quikstartName + " opened", isDevInfoVisible: true);
@@ -603,7 +603,7 @@ namespace Lorvanex.UI
         private void bInfoConfig_Click(object sender, RoutedEventArgs e)
         {
             string sourcePath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Views\\CalibrationBox\\Manuals\\DownloadConfig.pdf";
-            Process.Start(sourcePath);
+            Process.Start(new ProcessStartInfo(sourcePath) { UseShellExecute = true });
 
             string manualName = Path.GetFileName(sourcePath);
             logger.LogLine("Manual " + manualName + " opened", isDevInfoVisible: true);
@@ -612,7 +612,7 @@ namespace Lorvanex.UI
         private void bInfoSignals_Click(object sender, RoutedEventArgs e)
         {
             string sourcePath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Views\\CalibrationBox\\Manuals\\DownloadSignals.pdf";
-            Process.Start(sourcePath);
+            Process.Start(new ProcessStartInfo(sourcePath) { UseShellExecute = true });
 
             string manualName = Path.GetFileName(sourcePath);
             logger.LogLine("Manual " + manualName + " opened", isDevInfoVisible: true);
@@ -621,7 +621,7 @@ namespace Lorvanex.UI
         private void bDownloadSystemValues_Click(object sender, RoutedEventArgs e)
         {
             string sourcePath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Views\\CalibrationBox\\Manuals\\DownloadSystemValues.pdf";
-            Process.Start(sourcePath);
+            Process.Start(new ProcessStartInfo(sourcePath) { UseShellExecute = true });
 
             string manualName = Path.GetFileName(sourcePath);
             logger.LogLine("Manual " + manualName + " opened", isDevInfoVisible: true);
@@ -630,7 +630,7 @@ namespace Lorvanex.UI
         private void bLogData_Click(object sender, RoutedEventArgs e)
         {
             string sourcePath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\Views\\CalibrationBox\\Manuals\\LogData.pdf";
-            Process.Start(sourcePath);
+            Process.Start(new ProcessStartInfo(sourcePath) { UseShellExecute = true });
 
             string manualName = Path.GetFileName(sourcePath);
             logger.LogLine("Manual " + manualName + " opened", isDevInfoVisible: true);

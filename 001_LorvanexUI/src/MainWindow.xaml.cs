@@ -1410,7 +1410,7 @@ namespace Lorvanex.UI
                 return;
             MessageBox.Show(Properties.Resources.MainWindowMessage4);
             File.WriteAllText(FileHelper.AssemblyDirectory + "\\currentCulture.info", language, Encoding.UTF8);
-            Process.Start(Application.ResourceAssembly.Location);
+            Process.Start(Environment.ProcessPath);
             Application.Current.Shutdown();
         }
 

@@ -233,7 +233,7 @@ namespace Lorvanex.UI
                         if (File.Exists(filePath))
                         {
                             MessageBox.Show(Properties.Resources.TenDayTotalizersMessage1);
-                            Process.Start(filePath);
+                            Process.Start(new ProcessStartInfo(filePath) { UseShellExecute = true });
                         }
                         else
                             MessageBox.Show(Properties.Resources.DataLoggingMessage3);

@@ -599,7 +599,7 @@ namespace Lorvanex.UI
 
             string path = Path.GetDirectoryName(logFile);
             // Starting a directory path opens it in the Windows shell.
-            if (path != null) System.Diagnostics.Process.Start(path);
+            if (path != null) System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(path) { UseShellExecute = true });
         }
     }
     public class ComboBoxConverterUartPrintout : System.Windows.Data.IValueConverter

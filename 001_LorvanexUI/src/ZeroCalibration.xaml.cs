@@ -306,7 +306,7 @@ namespace Lorvanex.UI
                         if (File.Exists(filepath))
                         {
                             MessageBox.Show(Properties.Resources.ZeroPointLabelMessage1);
-                            Process.Start(filepath);
+                            Process.Start(new ProcessStartInfo(filepath) { UseShellExecute = true });
                         }
                         else
                             MessageBox.Show(Properties.Resources.DataLoggingMessage3);
