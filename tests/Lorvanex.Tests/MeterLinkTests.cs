@@ -115,6 +115,39 @@ namespace Lorvanex.Tests
         }
 
         [Fact]
+        public void FirmwarePagesAreAcceptedAndTheNewVersionIsRead()
+        {
+            // The page exchange of UploadDSP.send_byte_data: each page written, the 9-byte reply
+            // polled and checked; after the last page the meter reports the image's version. A
+            // meter of its own, as the version changes.
+            Process sim = MeterSimFixture.Start("COM74");
+            try
+            {
+                Open("COM74");
+                byte[] image = Encoding.ASCII.GetBytes("Version:1.07\0".PadRight(500, '.'));
+                for (int page = 1; page <= 3; page++)
+                {
+                    byte[] frame = UploadDSP.GetPageFrame(1, 0x14, image, image.Length, page);
+                    link.WriteByteArray(frame, frame.Length);
+                    byte[] reply = new byte[0];
+                    for (int k = 0; k < 3000 && reply.Length < 9; k += 20)
+                    {
+                        Thread.Sleep(20);
+                        reply = reply.Concat(link.ReadData()).ToArray();
+                    }
+                    UploadDSP.IsResponseCorrect(frame, reply, out _, out bool accepted);
+                    Assert.True(accepted);
+                }
+                Assert.Equal("1.07", link.VerifyRawAddress("3003", 3, 1, "1.07"));
+            }
+            finally
+            {
+                link.ClosePort();
+                MeterSimFixture.Stop(sim, "COM74");
+            }
+        }
+
+        [Fact]
         public void ReplyWithABadCrcIsRefused()
         {
             Process sim = MeterSimFixture.Start("COM73", "--badcrc");
