@@ -584,11 +584,13 @@ namespace Lorvanex.UI
 
         /// <summary>
         /// Switches one output in the output enable word 5050: "p1" and "p2" pulse (bits 0, 1),
-        /// "H1" HART (bit 8), "M1" Modbus (bit 9). The screen then shows what the meter holds.
+        /// "H1" HART (bit 8), "M1" Modbus (bit 9), "CL1".."CL6" the current loop outputs (bits
+        /// 10-15). The screen then shows what the meter holds.
         /// </summary>
         public void WriteOutputEnable(string output, bool? enabled)
         {
-            int bit = output == "p1" ? 0 : output == "p2" ? 1 : output == "H1" ? 8 : 9;
+            int bit = output == "p1" ? 0 : output == "p2" ? 1 : output == "H1" ? 8
+                : output.StartsWith("CL") ? 9 + int.Parse(output.Substring(2)) : 9;
             WriteBit("cbxoutputenable", bit, enabled, Properties.Resources.CommsManager6, Properties.Resources.CommsManager7, RefreshFunc.RefreshOutputEnable);
         }
 
