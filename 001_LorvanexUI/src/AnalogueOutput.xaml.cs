@@ -227,59 +227,16 @@ namespace Lorvanex.UI
 
         /// <summary>
         /// Fills the six output variable combos. Each item pairs a register number (regVal, what
-        /// the output register stores) with its name; the list is that of the HART variables in
-        /// OtherOutputs, and each output also offers its own test value register (3024 for output
-        /// 1 to 3029 for output 6), which is the meter's default.
+        /// the output register stores) with its name; the list is that of the HART variables
+        /// (OtherOutputs.OutputVariables), and each output also offers its own test value register
+        /// (3024 for output 1 to 3029 for output 6), which is the meter's default.
         /// </summary>
         public void SetupScreen()
         {
-            // strVariables and intVariables are parallel arrays: entry i of one pairs with entry i
-            // of the other.
-            string[] strVariables = {"Volume Flowrate at Reference Conditions"
-                                     ,"Volume Flowrate at Actual Conditions"
-                                     ,"Mass Flowrate"
-                                     ,"Gas Flow velocity"
-                                     ,"Gas Flow Velocity with Threshold"
-                                     ,"Gas Flow Velocity, uncompensated"
-                                     ,"Velocity of Sound"
-                                     ,"Gas Density"
-                                     ,"Molecular Weight"
-                                     ,"Alarm Status"
-                                     ,"Pressure"
-                                     ,"Temperature"
-                                     ,"Pressure, HART Transmitter 1"
-                                     ,"Pressure, HART Transmitter 2"
-                                     ,"Temperature, HART Transmitter 1"
-                                     ,"Temperature, HART Transmitter 2"
-                                     ,"Totalized Volume at Reference conditions"
-                                     ,"Totalized Volume at Actual conditions"
-                                     ,"Totalized Mass"
-                                     ,"Totalized Volume at Reference conditions Overflow Flag"
-                                     ,"Totalized Volume at Actual conditions Overflow Flag"
-                                     ,"Totalized Mass Overflow Flag"
-                                     ,"Last 24 Hour Accumulated Volume at Reference conditions"
-                                     ,"Last 24 Hour Accumulated Volume at Actual conditions"
-                                     ,"Last 24 Hour Accumulated Mass"
-                                     ,"Transit Time % Used, Upstream"
-                                     ,"Transit Time % Used, Downstream"
-                                     ,"Internal Temperature, FC Electronics"
-            };
-
-            float[] intVariables = {1008, 1009, 1010, 1011, 1012, 1013,
-                                       1020, 1021, 1022, 1023, 1030, 1031,
-                                       1032, 1033, 1034, 1035,
-                                       1040, 1041, 1042, 1043, 1044, 1045,
-                                       1050, 1051, 1052,
-                                       1114, 1115, 1125};
-
             RadComboBox[] combos = { cbanalogout1value, cbanalogout2value, cbanalogout3value, cbanalogout4value, cbanalogout5value, cbanalogout6value };
             for (int n = 0; n < combos.Length; n++)
             {
-                List<Arc.aout> variables = new List<Arc.aout>();
-                for (int i = 0; i < strVariables.Length; i++)
-                {
-                    variables.Add(new Arc.aout { regVal = intVariables[i], measure = strVariables[i] });
-                }
+                List<Arc.aout> variables = OtherOutputs.OutputVariables();
                 variables.Add(new Arc.aout { regVal = 3024 + n, measure = "Test Value" });
                 combos[n].ItemsSource = variables;
             }

@@ -637,6 +637,17 @@ namespace Lorvanex.UI
 
         public void SetupScreen()
         {
+            // A new list replaces the old one on each call, so calling SetupScreen again does not
+            // duplicate items.
+            MainWindow._MainWindow.arc.cbHART1valueList = OutputVariables();
+        }
+
+        /// <summary>
+        /// The meter variables an output can carry, each a register number (regVal) with its name.
+        /// The HART variables and the analogue outputs offer them.
+        /// </summary>
+        internal static List<Arc.aout> OutputVariables()
+        {
             // strVariables and intVariables are parallel arrays, each with 28 entries. Entry i of
             // one pairs with entry i of the other, so adding or removing an item means changing
             // both at the same position.
@@ -677,16 +688,15 @@ namespace Lorvanex.UI
                                        1050, 1051, 1052,
                                        1114, 1115, 1125};
 
-            // A new list replaces the old one on each call, so calling SetupScreen again does not
-            // duplicate items.
-            MainWindow._MainWindow.arc.cbHART1valueList = new List<Arc.aout>();
+            List<Arc.aout> variables = new List<Arc.aout>();
             int i = 0;
             foreach (var item in strVariables)
             {
                 Arc.aout rv = new Arc.aout { regVal = intVariables[i], measure = item };
-                MainWindow._MainWindow.arc.cbHART1valueList.Add(rv);
+                variables.Add(rv);
                 i++;
             }
+            return variables;
         }
         /// <summary>
         /// Maps each pulse variable combo index to the register value sent to the device, so the
