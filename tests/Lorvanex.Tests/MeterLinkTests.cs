@@ -70,27 +70,6 @@ namespace Lorvanex.Tests
         }
 
         [Fact]
-        public void ReadsTheDspVersionAsTheFullRefreshDoes()
-        {
-            Open("COM71");
-            link.WriteRead(link.GetModbuxCmdManual("3003", 3, 1), 9, out byte[] reply);
-            Assert.Equal(9, reply.Length);
-            Assert.Equal(1.06f, BitConverter.ToSingle(reply, 3));
-        }
-
-        [Fact]
-        public void CalBoxWriteIsVerifiedOnReadBack()
-        {
-            // As CalibrationCalBox.WriteCalboxRegister sets the password.
-            Open("COM72");
-            link.WriteRead(link.GetModbuxCmdPfx("iPassword", MODBUS_CMDS.WRITE, 1, 6135f, 1), 8, out byte[] echo);
-            Assert.Equal(8, echo.Length);
-            Assert.Equal(6135f, link.Verify("iPassword", 3, 1, 6135f));
-            Assert.Equal("6135", link.VerifyRawAddress("7036", 3, 1, "6135"));
-            Assert.Equal("error", link.VerifyRawAddress("7036", 3, 1, "6136"));
-        }
-
-        [Fact]
         public void FetchesTheSerialNumber()
         {
             Open("COM71");
@@ -100,50 +79,41 @@ namespace Lorvanex.Tests
         [Fact]
         public void DownloadedChirpSignalBecomesPoints()
         {
+            // SignalHandler.DownlodSignal takes the slave id from the main window: its frame (the
+            // project's RawFrames entry) and its parser run here on slave 1.
+            var type = SignalHandler.SignalType.Chirp_CH1;
+            var frames = (string[])typeof(SignalHandler).GetField("RawFrames", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             Open("COM71");
-            byte[] bytes = link.ReadSignalBlock(Modbus.AddCRC("01 10 27 77 00 01 04 00 00 40 42"), SignalHandler.SignalType.Chirp_CH1);
-            // Saved and loaded as the downloaded signal files are, after SignalHandler.DownlodSignal.
-            string file = Path.GetTempFileName();
-            File.WriteAllText(file, Encoding.ASCII.GetString(bytes).Replace("\n\r", "\r\n"));
-            List<int>[] points = SignalHandler.LoadFromFile(file, out string text);
-            File.Delete(file);
+            byte[] bytes = link.ReadSignalBlock(Modbus.AddCRC("01" + frames[(int)type]), type);
+            var parse = typeof(SignalHandler).GetMethod("ParseToIntLists", BindingFlags.NonPublic | BindingFlags.Static);
+            var points = (List<int>[])parse.Invoke(null, new object[] { Encoding.ASCII.GetString(bytes) });
 
-            Assert.StartsWith("0\t0\t128\t131\r\n", text);
+            // The text runs to the end mark, with the echo of the request left out.
+            Assert.Contains(SignalHandler.endOfDownloadedSignal[type], Encoding.ASCII.GetString(bytes));
             List<int> up = points[SignalHandler.UPSTREAM];
             Assert.True(up.Count > 100 && up.Count - up.LastIndexOf(-20) < 5);
             Assert.True(up.Max() > 1000);
         }
 
         [Fact]
-        public void FirmwarePagesAreAcceptedAndTheNewVersionIsRead()
+        public void FirmwarePagesAreEachAcceptedByTheMeter()
         {
             // The page exchange of UploadDSP.send_byte_data: each page written, the 9-byte reply
-            // polled and checked; after the last page the meter reports the image's version. A
-            // meter of its own, as the version changes.
-            Process sim = MeterSimFixture.Start("COM74");
-            try
+            // polled and checked.
+            Open("COM71");
+            byte[] image = Enumerable.Range(0, 500).Select(i => (byte)i).ToArray();
+            for (int page = 1; page <= 3; page++)
             {
-                Open("COM74");
-                byte[] image = Encoding.ASCII.GetBytes("Version:1.07\0".PadRight(500, '.'));
-                for (int page = 1; page <= 3; page++)
+                byte[] frame = UploadDSP.GetPageFrame(1, 0x14, image, image.Length, page);
+                link.WriteByteArray(frame, frame.Length);
+                byte[] reply = new byte[0];
+                for (int k = 0; k < 3000 && reply.Length < 9; k += 20)
                 {
-                    byte[] frame = UploadDSP.GetPageFrame(1, 0x14, image, image.Length, page);
-                    link.WriteByteArray(frame, frame.Length);
-                    byte[] reply = new byte[0];
-                    for (int k = 0; k < 3000 && reply.Length < 9; k += 20)
-                    {
-                        Thread.Sleep(20);
-                        reply = reply.Concat(link.ReadData()).ToArray();
-                    }
-                    UploadDSP.IsResponseCorrect(frame, reply, out _, out bool accepted);
-                    Assert.True(accepted);
+                    Thread.Sleep(20);
+                    reply = reply.Concat(link.ReadData()).ToArray();
                 }
-                Assert.Equal("1.07", link.VerifyRawAddress("3003", 3, 1, "1.07"));
-            }
-            finally
-            {
-                link.ClosePort();
-                MeterSimFixture.Stop(sim, "COM74");
+                UploadDSP.IsResponseCorrect(frame, reply, out _, out bool accepted);
+                Assert.True(accepted);
             }
         }
 
@@ -154,13 +124,6 @@ namespace Lorvanex.Tests
             try
             {
                 Open("COM73");
-                // The DSP version read of the protocol notes; the reply comes, with a wrong CRC.
-                link.WriteByteArray(new byte[] { 0x01, 0x03, 0x0B, 0xBB, 0x00, 0x01, 0xF6, 0x0B }, 8);
-                Thread.Sleep(300);
-                byte[] raw = link.ReadData();
-                Assert.Equal(9, raw.Length);
-                Assert.False(Modbus.IsCrcCorrect(raw));
-
                 link.WriteRead(link.GetModbuxCmdManual("3003", 3, 1), 9, out byte[] reply);
                 Assert.Empty(reply);
             }

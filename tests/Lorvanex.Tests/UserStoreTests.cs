@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using System.Data.SQLite;
 using System.IO;
 using Lorvanex.UI;
@@ -12,41 +10,55 @@ namespace Lorvanex.Tests
     [Collection("Database")]
     public class UserStoreTests
     {
-        // Users.ListOfUsers shows a MessageBox on failure, so it cannot run without WPF; the login
-        // check of LoginForm.AreCredentialsCorrect is repeated here over the stored, encrypted rows.
-        internal static bool CredentialsCorrect(string userName, string password)
-        {
-            using (var conn = new SQLiteConnection("Data Source=" + DataLayer.databaseFile + ";Version=3;"))
-            {
-                conn.Open();
-                var cmd = conn.CreateCommand();
-                cmd.CommandText = "SELECT Username, Password FROM Users;";
-                using (var read = cmd.ExecuteReader())
-                {
-                    while (read.Read())
-                    {
-                        if (Encryption.Decrypt(read["Username"].ToString(), "ENCRYPTION_KEY_PLACEHOLDER") == userName
-                            && Encryption.Decrypt(read["Password"].ToString(), "ENCRYPTION_KEY_PLACEHOLDER") == Users.PasswordHash(password))
-                            return true;
-                    }
-                }
-            }
-            return false;
-        }
-
-        [Fact]
-        public void NewUserLogsInAndAWrongPasswordIsRefused()
+        private static void FreshDatabase()
         {
             if (File.Exists(DataLayer.databaseFile))
                 File.Delete(DataLayer.databaseFile);
             new DataLayer().CheckTheDatabaseExists();
-            Assert.True(File.Exists(DataLayer.databaseFile));
+        }
 
-            Assert.True(Users.CreateUser("operator1", "s3cret!", License.AccessLevels.Operator));
+        private static SQLiteDataReader StoredUsers(SQLiteConnection conn)
+        {
+            conn.Open();
+            var cmd = conn.CreateCommand();
+            cmd.CommandText = "SELECT Username, Password, AccessLevel FROM Users;";
+            return cmd.ExecuteReader();
+        }
 
-            Assert.True(CredentialsCorrect("operator1", "s3cret!"));
-            Assert.False(CredentialsCorrect("operator1", "S3cret!"));
-            Assert.False(CredentialsCorrect("operator2", "s3cret!"));
+        // The login reads the users through Users.ListOfUsers, which names MessageBox and cannot
+        // run here: the row the AddNewUser dialog's check stores is read as it is stored, and holds
+        // what the login compares, the name and Users.PasswordHash of the typed password.
+        [Fact]
+        public void UserCreatedByTheDialogIsStoredAsTheLoginComparesIt()
+        {
+            FreshDatabase();
+
+            Assert.Null(Users.CheckAndCreateUser("service1", "pa55word", "pa55word", License.AccessLevels.Service));
+
+            using (var conn = new SQLiteConnection("Data Source=" + DataLayer.databaseFile + ";Version=3;"))
+            using (var read = StoredUsers(conn))
+            {
+                Assert.True(read.Read());
+                Assert.Equal("service1", Encryption.Decrypt(read["Username"].ToString(), "ENCRYPTION_KEY_PLACEHOLDER"));
+                Assert.Equal(Users.PasswordHash("pa55word"), Encryption.Decrypt(read["Password"].ToString(), "ENCRYPTION_KEY_PLACEHOLDER"));
+                Assert.Equal(((int)License.AccessLevels.Service).ToString(), Encryption.Decrypt(read["AccessLevel"].ToString(), "ENCRYPTION_KEY_PLACEHOLDER"));
+                Assert.False(read.Read());
+            }
+        }
+
+        [Theory]
+        [InlineData("", "pa55word", "pa55word")]
+        [InlineData("operator1", "", "")]
+        [InlineData("operator1", "pa55word", "pa55wort")]
+        public void EmptyNameOrPasswordOrAMismatchIsRefusedAndNothingStored(string name, string password, string confirmation)
+        {
+            FreshDatabase();
+
+            Assert.False(string.IsNullOrEmpty(Users.CheckAndCreateUser(name, password, confirmation, License.AccessLevels.Operator)));
+
+            using (var conn = new SQLiteConnection("Data Source=" + DataLayer.databaseFile + ";Version=3;"))
+            using (var read = StoredUsers(conn))
+                Assert.False(read.Read());
         }
     }
 }
