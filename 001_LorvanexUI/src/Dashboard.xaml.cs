@@ -117,10 +117,9 @@ namespace Lorvanex.UI
         #region Dashboard Refresh Timer Stuff
         private void OnTimedEvent_LiveDataAndAlarms(Object source, System.Timers.ElapsedEventArgs e)
         {
-            // The timer fires on a thread-pool thread. Reading Visibility here touches a
-            // DependencyObject off the UI thread, so the hidden-dashboard check depends on that
-            // access being allowed.
-            if (this.Visibility != Visibility.Visible)
+            // The timer fires on a thread-pool thread, and Visibility belongs to the UI thread, so
+            // it is read there through the Dispatcher.
+            if (this.Dispatcher.Invoke(() => this.Visibility) != Visibility.Visible)
             {
                 return;
             }

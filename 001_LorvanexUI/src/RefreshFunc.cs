@@ -150,79 +150,82 @@ namespace Lorvanex.UI
         /// </summary>
         private void DoViewRefresh()
         {
+            // This runs on the worker thread, and Visibility belongs to the UI thread, so it is
+            // read there through the window's Dispatcher.
+            bool IsShown(UIElement control) => MainWindow._MainWindow.Dispatcher.Invoke(() => control.Visibility == Visibility.Visible);
 
             // Only the first visible control in this chain is refreshed, so the order decides
             // which one wins if several are visible.
-            if (MainWindow._MainWindow.DashboardUserControl.Visibility == Visibility.Visible)
+            if (IsShown(MainWindow._MainWindow.DashboardUserControl))
             {
                 MainWindow._MainWindow.DashboardUserControl.Refresh(false);
             }
-            else if (MainWindow._MainWindow.TenDayTotalizersUserControl.Visibility == Visibility.Visible)
+            else if (IsShown(MainWindow._MainWindow.TenDayTotalizersUserControl))
             {
                 MainWindow._MainWindow.TenDayTotalizersUserControl.Refresh(false);
             }
-            else if (MainWindow._MainWindow.SystemConfigUserControl.Visibility == Visibility.Visible)
+            else if (IsShown(MainWindow._MainWindow.SystemConfigUserControl))
             {
                 MainWindow._MainWindow.SystemConfigUserControl.Refresh(false);
             }
-            else if (MainWindow._MainWindow.InputConfigUserControl.Visibility == Visibility.Visible)
+            else if (IsShown(MainWindow._MainWindow.InputConfigUserControl))
             {
                 MainWindow._MainWindow.InputConfigUserControl.Refresh(false);
             }
-            else if (MainWindow._MainWindow.ModbusConfigUserControl.Visibility == Visibility.Visible)
+            else if (IsShown(MainWindow._MainWindow.ModbusConfigUserControl))
             {
                 MainWindow._MainWindow.ModbusConfigUserControl.Refresh(false);
             }
-            else if (MainWindow._MainWindow.AnalogueOutputUserControl.Visibility == Visibility.Visible)
+            else if (IsShown(MainWindow._MainWindow.AnalogueOutputUserControl))
             {
                 MainWindow._MainWindow.AnalogueOutputUserControl.Refresh(false);
             }
-            else if (MainWindow._MainWindow.OtherOutputsUserControl.Visibility == Visibility.Visible)
+            else if (IsShown(MainWindow._MainWindow.OtherOutputsUserControl))
             {
 
                 MainWindow._MainWindow.OtherOutputsUserControl.Refresh(false);
             }
-            else if (MainWindow._MainWindow.AlarmsUserControl.Visibility == Visibility.Visible)
+            else if (IsShown(MainWindow._MainWindow.AlarmsUserControl))
             {
                 MainWindow._MainWindow.AlarmsUserControl.Refresh(false);
             }           
-            else if (MainWindow._MainWindow.CalculationCheckUserControl.Visibility == Visibility.Visible)
+            else if (IsShown(MainWindow._MainWindow.CalculationCheckUserControl))
             {
                 MainWindow._MainWindow.CalculationCheckUserControl.Refresh(false);
             }
-            else if (MainWindow._MainWindow.TransitTimeMeasurementUserControl.Visibility == Visibility.Visible)
+            else if (IsShown(MainWindow._MainWindow.TransitTimeMeasurementUserControl))
             {
                 MainWindow._MainWindow.TransitTimeMeasurementUserControl.Refresh(false);
             }
-            else if (MainWindow._MainWindow.UltrasoundSetupUserControl.Visibility == Visibility.Visible)
+            else if (IsShown(MainWindow._MainWindow.UltrasoundSetupUserControl))
             {
                 MainWindow._MainWindow.UltrasoundSetupUserControl.Refresh(false);
             }
-            else if (MainWindow._MainWindow.TransducerSetupUserControl.Visibility == Visibility.Visible)
+            else if (IsShown(MainWindow._MainWindow.TransducerSetupUserControl))
             {
                 MainWindow._MainWindow.TransducerSetupUserControl.Refresh(false);
             }
-            else if (MainWindow._MainWindow.ZeroCalibrationUserControl.Visibility == Visibility.Visible)
+            else if (IsShown(MainWindow._MainWindow.ZeroCalibrationUserControl))
             {
                 MainWindow._MainWindow.ZeroCalibrationUserControl.Refresh(false);
             }
-            else if (MainWindow._MainWindow.FirmwareUpdateUserControl.Visibility == Visibility.Visible)
+            else if (IsShown(MainWindow._MainWindow.FirmwareUpdateUserControl))
             {
                 MainWindow._MainWindow.FirmwareUpdateUserControl.Refresh(false);
             }
-            else if (MainWindow._MainWindow.MechanicalSetupUserControl.Visibility == Visibility.Visible)
+            else if (IsShown(MainWindow._MainWindow.MechanicalSetupUserControl))
             {
                 MainWindow._MainWindow.MechanicalSetupUserControl.Refresh(false);
             }
-            else if (MainWindow._MainWindow.DualSetupUserControl.Visibility == Visibility.Visible)
+            else if (IsShown(MainWindow._MainWindow.DualSetupUserControl))
             {
                 MainWindow._MainWindow.DualSetupUserControl.Refresh(false);
             }
-            else if (MainWindow._MainWindow.UartMonitorUserControl.Visibility == Visibility.Visible)
+            else if (IsShown(MainWindow._MainWindow.UartMonitorUserControl))
             {
                 MainWindow._MainWindow.UartMonitorUserControl.Refresh(false);
             }
-            else if (MainWindow._MainWindow.ConfigurationSummaryControl.Visibility == Visibility.Visible)
+            else if (IsShown(MainWindow._MainWindow.ConfigurationSummaryControl))
             {
                 MainWindow._MainWindow.ConfigurationSummaryControl.Refresh(false);
             }

@@ -31,7 +31,8 @@ namespace Lorvanex.UI
         /// </summary>
         private void OnTimedEvent(object source, ElapsedEventArgs e)
         {
-            if (this.Visibility != System.Windows.Visibility.Visible)
+            // Visibility belongs to the UI thread, so it is read there through the Dispatcher.
+            if (this.Dispatcher.Invoke(() => this.Visibility) != System.Windows.Visibility.Visible)
                 return;
             if (MainWindow._MainWindow.arc.IsDemoMode == false && MainWindow._MainWindow.arc.IsComPortOpen == false)
                 return;
