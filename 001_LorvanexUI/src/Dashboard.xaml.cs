@@ -62,6 +62,7 @@ namespace Lorvanex.UI
             //-----setup refresh timer
             _dashboardRefreshTimer = new System.Timers.Timer();
             _dashboardRefreshTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnTimedEvent_LiveDataAndAlarms);
+            _dashboardRefreshTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnTimedEvent);
             // The interval is set, but the timer is not started here. Refresh starts it, and the
             // first tick arrives 5 s later.
             _dashboardRefreshTimer.Interval = 5000;
@@ -333,11 +334,17 @@ namespace Lorvanex.UI
         }
 
         /// <summary>
-        /// This handler is not attached to _dashboardRefreshTimer in the constructor. Only
-        /// OnTimedEvent_LiveDataAndAlarms is wired there.
+        /// Attached to _dashboardRefreshTimer beside OnTimedEvent_LiveDataAndAlarms. It logs the
+        /// live values for the sparklines and redraws them.
         /// </summary>
         private void OnTimedEvent(Object source, System.Timers.ElapsedEventArgs e)
         {
+            // Demo mode has nothing to log, and the demo redraw would put the first CSV row back
+            // over the row OnTimedEvent_LiveDataAndAlarms replays.
+            if (MainWindow._MainWindow.arc.IsDemoMode)
+            {
+                return;
+            }
             DataLayer dl = new DataLayer();
 
             using (System.ComponentModel.BackgroundWorker bw = new System.ComponentModel.BackgroundWorker())
