@@ -257,9 +257,9 @@ namespace Lorvanex.UI
                         int varp1 = val & 0x840;
                         int varp2 = val & 0x1080;
                         int varpol1 = val & 0x01;
-                        // Polarity 2 is kept as 0 or 1 here and shifted back into bit 1 when the
-                        // new value is built.
-                        int varpol2 = (val & 0x02) >> 1;
+                        // Polarity 2 stays in bit 1 here, where the polarity2 case below also
+                        // puts it.
+                        int varpol2 = val & 0x02;
 
                         ////choose register, and write new value
                         switch (pulseSetting)
