@@ -16,10 +16,12 @@ namespace Lorvanex.UI
         private void cbxEdmEnabled_Click(object sender, RoutedEventArgs e)
         {
             // The toggle is sent to the first system and, when the second system is shown, to the
-            // second as well. Both share the single cbxEdmEnabled value.
-            MainWindow._MainWindow.ToggleButtonClick(MainWindow._MainWindow.arc.cbxEdmEnabled, "cbxedmenabled", x => MainWindow._MainWindow.arc.cbxEdmEnabled = x);
+            // second as well. Both share the single cbxEdmEnabled value, which the first call sets
+            // to null, so the user's choice is taken before it.
+            bool? edmEnabled = MainWindow._MainWindow.arc.cbxEdmEnabled;
+            MainWindow._MainWindow.ToggleButtonClick(edmEnabled, "cbxedmenabled", x => MainWindow._MainWindow.arc.cbxEdmEnabled = x);
             if (MainWindow._MainWindow.arc.System2Visible == Visibility.Visible)
-                MainWindow._MainWindow.ToggleButtonClick(MainWindow._MainWindow.arc.cbxEdmEnabled, "cbxedmenabled2", x => MainWindow._MainWindow.arc.cbxEdmEnabled = x);
+                MainWindow._MainWindow.ToggleButtonClick(edmEnabled, "cbxedmenabled2", x => MainWindow._MainWindow.arc.cbxEdmEnabled = x);
         }
     }
 }
