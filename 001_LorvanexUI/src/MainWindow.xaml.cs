@@ -1074,6 +1074,8 @@ namespace Lorvanex.UI
             arc = new Arc();
             DataContext = null;
             DataContext = arc;
+            // The new Arc gets the HART variable list the start gave the first one.
+            OtherOutputsUserControl.SetupScreen();
             CommsManager.Instance.ClosePort(true);
             DisableTheMenu();
             HideScreens();
