@@ -339,12 +339,6 @@ namespace Lorvanex.UI
         /// </summary>
         private void OnTimedEvent(Object source, System.Timers.ElapsedEventArgs e)
         {
-            // Demo mode has nothing to log, and the demo redraw would put the first CSV row back
-            // over the row OnTimedEvent_LiveDataAndAlarms replays.
-            if (MainWindow._MainWindow.arc.IsDemoMode)
-            {
-                return;
-            }
             DataLayer dl = new DataLayer();
 
             using (System.ComponentModel.BackgroundWorker bw = new System.ComponentModel.BackgroundWorker())
