@@ -62,6 +62,7 @@ namespace Lorvanex.UI
             //-----setup refresh timer
             _dashboardRefreshTimer = new System.Timers.Timer();
             _dashboardRefreshTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnTimedEvent_LiveDataAndAlarms);
+            _dashboardRefreshTimer.Elapsed += new System.Timers.ElapsedEventHandler(OnTimedEvent);
             // The interval is set, but the timer is not started here. Refresh starts it, and the
             // first tick arrives 5 s later.
             _dashboardRefreshTimer.Interval = 5000;
@@ -117,10 +118,9 @@ namespace Lorvanex.UI
         #region Dashboard Refresh Timer Stuff
         private void OnTimedEvent_LiveDataAndAlarms(Object source, System.Timers.ElapsedEventArgs e)
         {
-            // The timer fires on a thread-pool thread. Reading Visibility here touches a
-            // DependencyObject off the UI thread, so the hidden-dashboard check depends on that
-            // access being allowed.
-            if (this.Visibility != Visibility.Visible)
+            // The timer fires on a thread-pool thread, and Visibility belongs to the UI thread, so
+            // it is read there through the Dispatcher.
+            if (this.Dispatcher.Invoke(() => this.Visibility) != Visibility.Visible)
             {
                 return;
             }
@@ -334,8 +334,8 @@ namespace Lorvanex.UI
         }
 
         /// <summary>
-        /// This handler is not attached to _dashboardRefreshTimer in the constructor. Only
-        /// OnTimedEvent_LiveDataAndAlarms is wired there.
+        /// Attached to _dashboardRefreshTimer beside OnTimedEvent_LiveDataAndAlarms. It logs the
+        /// live values for the sparklines and redraws them.
         /// </summary>
         private void OnTimedEvent(Object source, System.Timers.ElapsedEventArgs e)
         {
