@@ -36,26 +36,26 @@ namespace Lorvanex.UI {
             // The hard-coded indices in the selector methods depend on this order; ControlIndex
             // lists the same positions.
             controlsList = new List<UserControl> {
-                new SignalDashboard(){SignalType = SignalHandler.SignalType.Chirp_CH1},
-                new SignalDashboard(){SignalType = SignalHandler.SignalType.Chirp_CH2},
-                new SignalDashboard(){SignalType = SignalHandler.SignalType.Cw_CH1},
-                new SignalDashboard(){SignalType = SignalHandler.SignalType.Cw_CH2},
-                new SignalDashboard(){SignalType = SignalHandler.SignalType.Corr_CH1},
-                new SignalDashboard(){SignalType = SignalHandler.SignalType.Corr_CH2},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Chirp_CH1, DataContext = new SignalGraphVM()},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Chirp_CH2, DataContext = new SignalGraphVM()},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Cw_CH1, DataContext = new SignalGraphVM()},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Cw_CH2, DataContext = new SignalGraphVM()},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Corr_CH1, DataContext = new SignalGraphVM()},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Corr_CH2, DataContext = new SignalGraphVM()},
 
-                new LiveDataPlotControl(),
+                new LiveDataPlotControl(){DataContext = new LiveDataPlotVM()},
 
                 // FP signals
-                new SignalDashboard(){SignalType = SignalHandler.SignalType.Sig_unfilt_CH1},
-                new SignalDashboard(){SignalType = SignalHandler.SignalType.Sig_unfilt_CH2},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Sig_unfilt_CH1, DataContext = new SignalGraphVM()},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Sig_unfilt_CH2, DataContext = new SignalGraphVM()},
 
-                new SignalDashboard(){SignalType = SignalHandler.SignalType.Sig_filt_CH1},
-                new SignalDashboard(){SignalType = SignalHandler.SignalType.Sig_filt_CH2},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Sig_filt_CH1, DataContext = new SignalGraphVM()},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Sig_filt_CH2, DataContext = new SignalGraphVM()},
 
-                new SignalDashboard(){SignalType = SignalHandler.SignalType.Corr_FP_CH1},
-                new SignalDashboard(){SignalType = SignalHandler.SignalType.Corr_FP_CH2},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Corr_FP_CH1, DataContext = new SignalGraphVM()},
+                new SignalDashboard(){SignalType = SignalHandler.SignalType.Corr_FP_CH2, DataContext = new SignalGraphVM()},
 
-                new HistogramDashboard(){SignalType = SignalHandler.SignalType.Histogram},
+                new HistogramDashboard(){SignalType = SignalHandler.SignalType.Histogram, DataContext = new HistogramGraphVM()},
             };
         }
 
