@@ -50,6 +50,13 @@ namespace Lorvanex.UI
             histograms[2].OnValuesChanged += ThirdDataSetValuesChanged;
             histograms[3].OnValuesChanged += FourthDataSetValuesChanged;
 
+            // Downloaded and demo histograms are counted into bins 0 to maxBinIndex; a loaded file
+            // brings its own BIN_MAX_NUMBER.
+            FirstHistogram.MaxBinIndex = maxBinIndex;
+            SecondHistogram.MaxBinIndex = maxBinIndex;
+            ThirdHistogram.MaxBinIndex = maxBinIndex;
+            FourthHistogram.MaxBinIndex = maxBinIndex;
+
             FirstHistogramName = FirstHistogram.Title;
             SecondHistogramName = SecondHistogram.Title;
             ThirdHistogramName = ThirdHistogram.Title;
