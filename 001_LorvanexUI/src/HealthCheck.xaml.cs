@@ -24,6 +24,8 @@ namespace Lorvanex.UI
 
         BackgroundWorker bgw = new BackgroundWorker();
 
+        bool wasPortOpen;
+
         public HealthCheck()
         {
             InitializeComponent();
@@ -78,12 +80,14 @@ namespace Lorvanex.UI
             // Disabled until all steps have run.
             bStart.IsEnabled = false;
             bStart.Content = "Wait...";
+            wasPortOpen = CommsManager.Instance.IsComPortOpen();
             bgw.RunWorkerAsync();
         }
 
         /// <summary>
         /// Runs every step even after a failed one, as DownloadFgmData does; the check passes only
-        /// if all steps pass. Each download routine opens the port itself and closes it again.
+        /// if all steps pass. Each download routine opens the port itself and closes it again;
+        /// bgw_RunWorkerCompleted opens it again if it was open before the check.
         /// </summary>
         private void bgw_DoWork(object sender, DoWorkEventArgs e)
         {
@@ -133,6 +137,8 @@ namespace Lorvanex.UI
         {
             bStart.Content = "Start";
             bStart.IsEnabled = true;
+            if (wasPortOpen)
+                CommsManager.Instance.OpenPort(true);
 
             // A step that threw leaves no result, which counts as failed.
             bool passed = e.Error == null && (bool)e.Result;
