@@ -12,8 +12,8 @@ namespace Lorvanex.UI
     /// </summary>
     // *****************************************************************************
     // Pipe and transducer geometry: pipe internal diameter, measured transducer distance and
-    // ultrasonic path angle (10023-10025) and theoretical transducer distance (10116), with the
-    // System 2 copies (20023-20025, 20116)
+    // ultrasonic path angle (10023-10025) and theoretical transducer distance (10116, read only),
+    // with the System 2 copies (20023-20025, 20116)
     // *****************************************************************************
     public partial class MechanicalSetup : UserControl
     {
@@ -27,8 +27,8 @@ namespace Lorvanex.UI
         // KeyDown event handlers
         // *****************************************************************************
         /// <summary>
-        /// Shared by every box. Each box is named after its register in ModbusCmds, so the name is
-        /// the register written.
+        /// Shared by every box but the read-only theoretical distance. Each box is named after its
+        /// register in ModbusCmds, so the name is the register written.
         /// </summary>
         private void tbMechanicalSetup_KeyDown(object sender, KeyEventArgs e)
         {
