@@ -483,13 +483,11 @@ namespace Lorvanex.UI
         }
 
         /// <summary>
-        /// Fills the combo with the serial ports, and with the links named COM* in the working
-        /// directory: Linux lists no pseudo-terminals, and the stand-in meter links one there.
+        /// Fills the combo with the machine's serial ports.
         /// </summary>
         public void SetPortNameValues(RadComboBox comboBox)
         {
-            var links = new DirectoryInfo(Directory.GetCurrentDirectory()).GetFiles("COM*").Where(f => f.LinkTarget != null).Select(f => f.Name);
-            comboBox.ItemsSource = SerialPort.GetPortNames().Concat(links).Distinct().OrderBy(n => n).ToList();
+            comboBox.ItemsSource = SerialPort.GetPortNames().OrderBy(n => n).ToList();
         }
 
         /// <summary>
