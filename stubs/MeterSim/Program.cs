@@ -14,7 +14,8 @@
 // (function 0x46) of a known software type gets the 9-byte reply: the request's first 7 bytes
 // (slave, 0x46, page, length, software type) and their CRC; an unknown type gets none. After the
 // last page (0xFFFF) the "Version:" number in the image becomes 3003 (DSP 0x14), 5097 (IO 0x17)
-// or 4097 (PT 0x19).
+// or 4097 (PT 0x19). A write to 3001/3002 (the serial number) is copied into 1000/1001, as the
+// meter keeps it there too.
 // Zero Cal Box: slave 1; a test number written to 7025 (iTest_Num) returns to 0 after 3 s.
 // --badcrc spoils the CRC of every reply.
 using System;
@@ -203,10 +204,15 @@ static class Program
     }
 
     /// <summary>
-    /// The text downloads and the UART printout that a write starts.
+    /// The text downloads and the UART printout that a write starts, and the serial number copy.
     /// </summary>
     static void AfterWrite(int address, int count)
     {
+        foreach (int serialRegister in new[] { 3001, 3002 })
+        {
+            if (serialRegister >= address && serialRegister < address + count)
+                registers[serialRegister - 2001] = Get(serialRegister);
+        }
         foreach (int signalRegister in new[] { 10103, 20103 })
         {
             if (signalRegister >= address && signalRegister < address + count)
