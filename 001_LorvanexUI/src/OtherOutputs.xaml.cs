@@ -96,7 +96,7 @@ namespace Lorvanex.UI
                     {
                         // This path indexes by SelectedIndex at the time the callback runs, and it
                         // does not update arc.cbPulse1Variable.
-                        PulseVariables1[cbpulse1variable.SelectedIndex] = (int)x;
+                        PulseVariables1[Dispatcher.Invoke(() => cbpulse1variable.SelectedIndex)] = (int)x;
                     });
             }
         }
@@ -135,7 +135,7 @@ namespace Lorvanex.UI
                     {
                         // This path indexes by SelectedIndex at the time the callback runs, and it
                         // does not update arc.cbPulse2Variable.
-                        PulseVariables2[cbpulse2variable.SelectedIndex] = (int)x;
+                        PulseVariables2[Dispatcher.Invoke(() => cbpulse2variable.SelectedIndex)] = (int)x;
                     });
             }
         }
