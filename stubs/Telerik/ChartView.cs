@@ -82,7 +82,8 @@ namespace Telerik.Windows.Controls
             drawingContext.DrawRectangle(Brushes.White, new Pen(Brushes.Gray, 1), area);
 
             List<CartesianSeries> shown = this.Series.Where(s => s.Visibility == Visibility.Visible).ToList();
-            List<Point> all = shown.SelectMany(s => s.DataPoints()).Where(p => !double.IsNaN(p.X) && !double.IsNaN(p.Y)).ToList();
+            Dictionary<CartesianSeries, List<Point>> data = shown.ToDictionary(s => s, s => s.DataPoints().ToList());
+            List<Point> all = data.Values.SelectMany(p => p).Where(p => !double.IsNaN(p.X) && !double.IsNaN(p.Y)).ToList();
             if (all.Count == 0 || area.Width <= 0 || area.Height <= 0)
             {
                 return;
@@ -106,7 +107,7 @@ namespace Telerik.Windows.Controls
             foreach (CartesianSeries series in shown)
             {
                 Brush brush = (series as ScatterLineSeries)?.Stroke ?? Palette[this.Series.IndexOf(series) % Palette.Length];
-                List<Point> points = series.DataPoints().Select(p => new Point(toX(p.X), toY(p.Y))).ToList();
+                List<Point> points = data[series].Select(p => new Point(toX(p.X), toY(p.Y))).ToList();
                 if (series is BarSeries)
                 {
                     // The bars of a category stand side by side in 80 % of its width.
@@ -240,6 +241,17 @@ namespace Telerik.Windows.Controls.ChartView
     {
         /// <summary>The items as x/y values, in their order.</summary>
         internal abstract IEnumerable<Point> DataPoints();
+
+        /// <summary>The items as the values of the members <paramref name="x"/> and <paramref name="y"/>.</summary>
+        protected IEnumerable<Point> DataPoints(string x, string y)
+        {
+            int index = 0;
+            foreach (object item in this.ItemsSource ?? new ArrayList())
+            {
+                yield return new Point(ValueOf(item, x, index), ValueOf(item, y, 0));
+                index++;
+            }
+        }
     }
 
     /// <summary>
@@ -251,15 +263,7 @@ namespace Telerik.Windows.Controls.ChartView
         public string CategoryBinding { get; set; }
         public string ValueBinding { get; set; }
 
-        internal override IEnumerable<Point> DataPoints()
-        {
-            int index = 0;
-            foreach (object item in this.ItemsSource ?? new ArrayList())
-            {
-                yield return new Point(ValueOf(item, this.CategoryBinding, index), ValueOf(item, this.ValueBinding, 0));
-                index++;
-            }
-        }
+        internal override IEnumerable<Point> DataPoints() => this.DataPoints(this.CategoryBinding, this.ValueBinding);
     }
 
     /// <summary>A line series.</summary>
@@ -277,15 +281,7 @@ namespace Telerik.Windows.Controls.ChartView
         public string XValueBinding { get; set; }
         public string YValueBinding { get; set; }
 
-        internal override IEnumerable<Point> DataPoints()
-        {
-            int index = 0;
-            foreach (object item in this.ItemsSource ?? new ArrayList())
-            {
-                yield return new Point(ValueOf(item, this.XValueBinding, index), ValueOf(item, this.YValueBinding, 0));
-                index++;
-            }
-        }
+        internal override IEnumerable<Point> DataPoints() => this.DataPoints(this.XValueBinding, this.YValueBinding);
     }
 
     /// <summary>A series of x/y points joined by lines.</summary>
