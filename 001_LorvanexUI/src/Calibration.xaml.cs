@@ -286,6 +286,11 @@ public partial class Calibration
 
     private void rhbUploadDataFromFGM_Click(object sender, RoutedEventArgs e)
     {
+        if (this.bgwUploadDataFromFgm.IsBusy)
+        {
+            return;
+        }
+
         this.logger.LogLine("Upload data from FGM started");
         this.tbUploadDataToFgm.IsChecked = null;
         this.parent.ChangeButtonColor(this.assignedButton, "white");
@@ -435,6 +440,11 @@ public partial class Calibration
 
     private void rhbFirstStage_Click(object sender, RoutedEventArgs e)
     {
+        if (this.bgwFirstStage.IsBusy)
+        {
+            return;
+        }
+
         this.logger.LogLine("Initialization and Stabilization started");
         this.tbFirstStage.IsChecked = null;
         this.parent.ChangeButtonColor(this.assignedButton, "white");
@@ -507,6 +517,11 @@ public partial class Calibration
 
     private void rhbSecondStage_Click(object sender, RoutedEventArgs e)
     {
+        if (this.bgwSecondStage.IsBusy)
+        {
+            return;
+        }
+
         this.logger.LogLine("Cable Loop back Test stage started");
         this.tbSecondStage.IsChecked = null;
         this.parent.ChangeButtonColor(this.assignedButton, "white");
@@ -592,6 +607,11 @@ public partial class Calibration
 
     private void rhbThirdStage_Click(object sender, RoutedEventArgs e)
     {
+        if (this.bgwThirdStage.IsBusy)
+        {
+            return;
+        }
+
         this.logger.LogLine("Transducer Test stage started");
         this.tbThirdStage.IsChecked = null;
         this.parent.ChangeButtonColor(this.assignedButton, "white");
