@@ -269,12 +269,14 @@ namespace Lorvanex.UI
         }
 
         /// <summary>
-        /// RunWorkerAsync throws InvalidOperationException if a check is still running; disabling
-        /// bButton4 inside DoWork guards the button, but the hyperlink stays clickable.
+        /// RunWorkerAsync throws InvalidOperationException if a check is still running, so the
+        /// hyperlink, which stays clickable, starts none then; disabling bButton4 inside DoWork
+        /// guards the button.
         /// </summary>
         private void rhbText4_Click(object sender, RoutedEventArgs e)
         {
-            bgwQualityCheck.RunWorkerAsync();
+            if (!bgwQualityCheck.IsBusy)
+                bgwQualityCheck.RunWorkerAsync();
         }
 
         /// <summary>
