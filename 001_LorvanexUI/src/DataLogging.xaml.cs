@@ -156,6 +156,10 @@ namespace Lorvanex.UI
         private void DataLoggerRunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             lbDataLogFileList.ItemsSource = new FetchListOfFiles();
+            if (e.Error != null)
+            {
+                MessageBox.Show(e.Error.Message);
+            }
         }
 
         private void bDownloadHistory_Click(object sender, RoutedEventArgs e)
@@ -1673,8 +1677,8 @@ namespace Lorvanex.UI
                         
                     }
                         // File.Copy does not overwrite. If a copy with the same second-resolution
-                        // name already exists, it throws, and the loader is not hidden and no
-                        // message is shown, although the CSV has already been written.
+                        // name already exists, it throws, although the CSV has already been
+                        // written, and the completion handler then hides the loader and shows the error.
                         File.Copy(ascFileName, ascFileName1);
 
                         MainWindow._MainWindow.arc.LoaderVisibility = "Collapsed";
@@ -1703,6 +1707,12 @@ namespace Lorvanex.UI
         {
             MainWindow._MainWindow.arc.FetchLiveData = true;
             MainWindow._MainWindow.radBusyIndicator.IsBusy = false;
+            if (e.Error != null)
+            {
+                MainWindow._MainWindow.arc.LoaderVisibility = "Collapsed";
+                MainWindow._MainWindow.arc.IsBlinking = false;
+                MessageBox.Show(e.Error.Message);
+            }
         }
 
         /// <summary>
