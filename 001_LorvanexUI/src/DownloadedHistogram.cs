@@ -148,7 +148,7 @@ namespace Lorvanex.UI
             ManuallyAdjustedHistogramValues.Clear();
             MainHistogramValues.Clear();
 
-            for (var i = (int)minimum; i <= (int)maximum; i++)
+            for (var i = (int)minimum; i <= (int)maximum && i < HistogramValues.Count; i++)
             {
                 ManuallyAdjustedHistogramValues.Add(HistogramValues[i]);
             }

@@ -20,6 +20,11 @@ namespace Lorvanex.Tests
             Assert.Equal(2, histogram.MaxValue);
             Assert.Equal(1, histogram.MaxValueBin);
             Assert.Equal(new[] { 1, 2, 3 }, histogram.MainHistogramValues.Select(b => b.BinIndex));
+
+            // The range boxes may be set after Clear has emptied the bins.
+            histogram.Clear();
+            histogram.UpdateManuallyAdjustedHistogramValues(1, 3);
+            Assert.Empty(histogram.MainHistogramValues);
         }
     }
 }
