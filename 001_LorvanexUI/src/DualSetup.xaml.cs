@@ -47,10 +47,9 @@ namespace Lorvanex.UI
             // The old distance is cleared first, so a stale value never stays beside new input.
             MainWindow._MainWindow.arc.CalculatedTipsDistance = "";
             float dia;
-            // The input is parsed with the current culture, but the result is written with the
-            // invariant culture. On a comma-decimal system, "12.5" and "12,5" are read
-            // differently.
-            if(float.TryParse(((TextBox)sender).Text, out dia))
+            // The input, as Refresh writes it or as typed with '.' or ',', is parsed and the
+            // result is written with the invariant culture.
+            if(float.TryParse(((TextBox)sender).Text.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out dia))
             {
                 // The probe tip distance is 2·√2·√(R² − H²), with R = d/2 and H = d/4. For d =
                 // 100: R = 50, H = 25, and 2500 − 625 = 1875. √1875 ≈ 43.30, doubled is 86.60, and
