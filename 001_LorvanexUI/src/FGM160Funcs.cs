@@ -1685,7 +1685,7 @@ namespace Lorvanex.UI
                         var temp = line.Split("\t".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
                         // On a parse failure TryParse sets valueFromFile to 0, which then has to
                         // compare equal to the meter value.
-                        float.TryParse(temp[1], out valueFromFile);
+                        float.TryParse(temp[1], NumberStyles.Float, CultureInfo.InvariantCulture, out valueFromFile);
                         wasSuccess = true;
                         logText += string.Format("Register {0} was read correctly from file. Value: {1}\n", CommsManager.Instance.Cmd.ModbusCmd[registerToCheck], valueFromFile);
                         logger.LogLine(string.Format("Register {0} was read correctly from file. Value: {1}", CommsManager.Instance.Cmd.ModbusCmd[registerToCheck], valueFromFile));
@@ -1723,8 +1723,8 @@ namespace Lorvanex.UI
 
         #region Signal test
         /// <summary>
-        /// Runs one signal download-and-save. Exceptions only add their message to logText, and
-        /// wasSuccessful keeps the value from before the throw.
+        /// Runs one signal download-and-save. Exceptions add their message to logText, clear
+        /// wasSuccessful and close the port.
         /// </summary>
         public static void SignalTest(SignalHandler.SignalType signalType, string outputPath1, string outputPath2, Logger logger, out bool wasSuccessful, out string logText)
         {
@@ -1741,6 +1741,8 @@ namespace Lorvanex.UI
             catch (Exception e)
             {
                 logText += e.Message +"\n";
+                wasSuccessful = false;
+                CommsManager.Instance.ClosePort(true);
             }
         }
 
@@ -2509,7 +2511,7 @@ namespace Lorvanex.UI
                     if(line.Contains(regName))
                     {
                         var temp = line.Split("\t".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-                        float.TryParse(temp[1], out valueFromFile);
+                        float.TryParse(temp[1], NumberStyles.Float, CultureInfo.InvariantCulture, out valueFromFile);
                         wasSuccess = true;
                         logText += string.Format("Register {0} was read correctly from file. Value: {1}\n", CommsManager.Instance.Cmd.ModbusCmd[registerToCheck], valueFromFile);
                         logger.LogLine(string.Format("Register {0} was read correctly from file. Value: {1}", CommsManager.Instance.Cmd.ModbusCmd[registerToCheck], valueFromFile));
@@ -2803,7 +2805,7 @@ namespace Lorvanex.UI
                     if (line.Contains(regName))
                     {
                         var temp = line.Split(";".ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
-                        float.TryParse(temp[1], out valueFromFile);
+                        float.TryParse(temp[1], NumberStyles.Float, CultureInfo.InvariantCulture, out valueFromFile);
                         wasSuccess = true;
                         logText += string.Format("Register {0} was read correctly from file. Value: {1}\n", CommsManager.Instance.Cmd.ModbusCmd[registerToCheck], valueFromFile);
                         logger.LogLine(string.Format("Register {0} was read correctly from file. Value: {1}", CommsManager.Instance.Cmd.ModbusCmd[registerToCheck], valueFromFile));
@@ -3158,11 +3160,16 @@ namespace Lorvanex.UI
                             verify_file: true,
                             UF: UF,
                             logger: logger);
+            if (_uploadFailed)
+            {
+                wasSuccessful = false;
+            }
         }
 
         static byte[] _byteData;
         static int _byteDataSize;
         static string _fpath;
+        static bool _uploadFailed;
 
         private static void UploadFirmware(int slave_id, int software_type, bool verify_file, UploadFirmware UF, Logger logger)
         {
@@ -3177,6 +3184,7 @@ namespace Lorvanex.UI
                 int pagelen = 240;
                 int offset = 0;
                 bool finished = false;
+                _uploadFailed = false;
                 // The division is integer division, so Ceiling changes nothing here. The remainder
                 // check on the next line does the rounding up. For example, 1000 bytes gives
                 // 1000/240 = 4, the remainder 40 adds one, and the result is 5 pages.
@@ -3265,11 +3273,15 @@ namespace Lorvanex.UI
 
                     UploadDSP.IsResponseCorrect(cmdbytes, respData, out sData, out pageaccepted);
                     
-                    // The offset only advances when the page was accepted. On a missing or
-                    // wrong-length reply the page number still moves on, but the offset does not.
-                    if ((retryCount == numberOfRetries) || respData.Length != 9)
+                    // The offset only advances when the page was accepted. On a missing,
+                    // wrong-length or rejected reply the upload stops.
+                    if ((retryCount == numberOfRetries) || respData.Length != 9 || !pageaccepted)
+                    {
                         MessageBox.Show($"{Resources.UploadDSP5} {pagenumber}");
-                    else if (pageaccepted) offset = offset + pagelen;
+                        _uploadFailed = true;
+                        break;
+                    }
+                    offset = offset + pagelen;
 
                     // Any integer modulo 1 is 0, so the progress bar is updated for every page.
                     if (pagenumber % 1 == 0)
@@ -3528,7 +3540,7 @@ namespace Lorvanex.UI
                 start = registerFileContent.IndexOf(before) + before.Length;
                 end = registerFileContent.IndexOf(after, start);
 
-                result = float.Parse(registerFileContent.Substring(start, end-start+1));
+                result = float.Parse(registerFileContent.Substring(start, end-start+1), CultureInfo.InvariantCulture);
                 logger.LogLine(string.Format("FW number from file: {0}", result));
 
             }
@@ -3562,7 +3574,7 @@ namespace Lorvanex.UI
                 start = registerFileContent.IndexOf(before) + before.Length;
                 end = registerFileContent.IndexOf(after, start);
 
-                result = float.Parse(registerFileContent.Substring(start, end-start+1));
+                result = float.Parse(registerFileContent.Substring(start, end-start+1), CultureInfo.InvariantCulture);
 
                 logger.LogLine(string.Format("FW number from file: {0}", result));
             }
@@ -4227,9 +4239,12 @@ namespace Lorvanex.UI
 
                     T_Low = 30;
                     T_High = 40;
+                    a_T_Low = a_30;
+                    a_T_High = a_40;
+                    b_T_Low = b_30;
+                    b_T_High = b_40;
                     // Picks the 10 °C band of the a/b table that contains the temperature. The
-                    // default band is 30–40. Note that a_T_Low and the related fields keep their
-                    // previous values for 30 ≤ T < 40.
+                    // default band is 30–40.
                     if (CT_Temp[i] >= 40)
                     {
                         T_Low = 40;
@@ -4493,7 +4508,7 @@ namespace Lorvanex.UI
                     CommsManager.Instance.WriteRead(cmdStr, 8, out saveData);
                     System.Threading.Thread.Sleep(500);
                     numberOfTries++;
-                } while (saveData[1] != 0x10 && numberOfTries < 5);
+                } while ((saveData.Length < 2 || saveData[1] != 0x10) && numberOfTries < 5);
 
                 logger.LogLine("Check if CC parameters saved correctly");
                 //verify if is solid
@@ -4753,7 +4768,7 @@ namespace Lorvanex.UI
                 else
                     wasSuccessful = false;
                 numberOfTries++;
-            } while (returnData[1] != 0x03 && numberOfTries < 20);
+            } while ((returnData.Length < 2 || returnData[1] != 0x03) && numberOfTries < 20);
             logger.LogLine(string.Format("Save start data:\n") +
                             string.Format("Time: {0}\n", startTimeDate) +
                             "Std Vol Totalizer: " + totStartStdVolStr + "\n" +
@@ -4979,6 +4994,7 @@ namespace Lorvanex.UI
                 System.Threading.Thread.Sleep(timeBetweenTriesMiliseconds);
                 numberOfTry++;
             } while (!wasSuccess && numberOfTry < numberOfTries);
+            wasSuccessful = wasSuccess;
             return data1;
         }
 
@@ -5035,6 +5051,7 @@ namespace Lorvanex.UI
                 System.Threading.Thread.Sleep(timeBetweenTriesMiliseconds);
                 numberOfTry++;
             } while (!wasSuccess && numberOfTry < numberOfTries);
+            wasSuccessful = wasSuccess;
             return data;
         }
 
