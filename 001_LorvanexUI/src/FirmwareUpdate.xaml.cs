@@ -57,10 +57,9 @@ namespace Lorvanex.UI
             switch (firmwareType)
             {
                 case FirmwareType.DSP:
-                    // The float is formatted with the invariant culture but parsed with the
-                    // current culture.
+                    // The float is formatted and parsed with the invariant culture.
                     if (!double.TryParse(MainWindow._MainWindow.arc.DspVersion.ToString(CultureInfo.InvariantCulture),
-                            out fwversion))
+                            NumberStyles.Float, CultureInfo.InvariantCulture, out fwversion))
                     {
                         MessageBox.Show(Properties.Resources.FirmwareUpdateMessage1);
                         fwversion = double.MaxValue;
@@ -69,7 +68,7 @@ namespace Lorvanex.UI
                     break;
                 case FirmwareType.IO:
                     if (!double.TryParse(MainWindow._MainWindow.arc.IoVersion.ToString(CultureInfo.InvariantCulture),
-                            out fwversion))
+                            NumberStyles.Float, CultureInfo.InvariantCulture, out fwversion))
                     {
                         MessageBox.Show(Properties.Resources.FirmwareUpdateMessage1);
                         fwversion = double.MaxValue;
@@ -78,7 +77,7 @@ namespace Lorvanex.UI
                     break;
                 case FirmwareType.PT:
                     if (!double.TryParse(MainWindow._MainWindow.arc.PtVersion.ToString(CultureInfo.InvariantCulture),
-                            out fwversion))
+                            NumberStyles.Float, CultureInfo.InvariantCulture, out fwversion))
                     {
                         MessageBox.Show(Properties.Resources.FirmwareUpdateMessage1);
                         fwversion = double.MaxValue;
@@ -98,8 +97,8 @@ namespace Lorvanex.UI
             // Takes the text after the first "v" of either case, wherever it appears in the name.
             // If there is no "v", IndexOf gives -1, so the +1 keeps the whole name.
             string StripNumber = fileName.Substring(fileName.IndexOf("v", StringComparison.InvariantCultureIgnoreCase) + 1);
-            // Only digits, '.', ',' and '-' survive. For example, "_2_05" becomes "205".
-            StripNumber = Regex.Replace(StripNumber, "[^\\.\\,\\-0-9]", "");
+            // Only digits and '-' survive. For example, "_2_05" or ".2.05" becomes "205".
+            StripNumber = Regex.Replace(StripNumber, "[^\\-0-9]", "");
 
             if (StripNumber.Length >= 2)
               StripNumber = StripNumber.Insert(1,".");
@@ -108,9 +107,9 @@ namespace Lorvanex.UI
               MessageBox.Show(Properties.Resources.FirmwareUpdateMessage2);
               return 999;
             }
-            // Double.Parse uses the current culture and throws if the result, with its inserted
-            // dot and any kept separators, is not a valid number.
-            return Double.Parse(StripNumber);
+            // Double.Parse uses the invariant culture and throws if the result, with its inserted
+            // dot and any kept '-', is not a valid number.
+            return Double.Parse(StripNumber, CultureInfo.InvariantCulture);
         }
         private void btnUploadDSP_Click(object sender, RoutedEventArgs e)
         {
@@ -134,7 +133,8 @@ namespace Lorvanex.UI
 
         private void SelectFile(FirmwareType firmwareType)
         {
-            // Data logging is switched off while a file is chosen and set back on at 205.
+            // Data logging is switched off while a file is chosen and set back on however
+            // the method ends.
             MainWindow._MainWindow.DataLoggingUserControl.togDataLog.Content = Properties.Resources.FirmwareUpdateMessage3;
             MainWindow._MainWindow.DataLoggingUserControl.LogOnOff = false;
 
@@ -151,7 +151,10 @@ namespace Lorvanex.UI
             }
 
             if (fDialog.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+            {
+                MainWindow._MainWindow.DataLoggingUserControl.LogOnOff = true;
                 return; //Cancel pressed
+            }
 
             string fileName = Path.GetFileNameWithoutExtension(fDialog.FileName);
             bool doConfirm;
@@ -165,15 +168,19 @@ namespace Lorvanex.UI
                 double firmwareVersion = getFirmwareVersionNumberFromFilename(fileName);
 
                 // 999 is the filename-parse failure sentinel. The message has already been shown,
-                // so this just returns.
+                // so this re-enables data logging and returns.
                 if (Math.Abs(firmwareVersion - 999) < MainWindow.Epsilon)
+                {
+                    MainWindow._MainWindow.DataLoggingUserControl.LogOnOff = true;
                     return; //File name invalid..cancel.
+                }
 
                 double currentVersion = getFirmwareVersionNumber(firmwareType);
                 // Confirmation is needed for a downgrade, or when the installed version is unknown
-                // (MaxValue).
+                // (MaxValue or NaN).
                 doConfirm = firmwareVersion < currentVersion ||
-                            Math.Abs(currentVersion - double.MaxValue) < MainWindow.Epsilon;
+                            Math.Abs(currentVersion - double.MaxValue) < MainWindow.Epsilon ||
+                            double.IsNaN(currentVersion);
             }
 
             // doConfirm can only be true for non-internal users, and for them it shows the refusal
@@ -267,6 +274,15 @@ namespace Lorvanex.UI
                             EnableButtons(true);
                         }));
 
+                    };
+                bw.RunWorkerCompleted +=
+                    (ss, ee) =>
+                    {
+                        if (ee.Error != null)
+                        {
+                            MessageBox.Show(ee.Error.Message);
+                            EnableButtons(true);
+                        }
                     };
                 bw.RunWorkerAsync();
             }
