@@ -193,9 +193,9 @@ namespace Lorvanex.UI
             // The value is parsed from its text form, so any value whose string is numeric works;
             // zero gives transparent, anything else opaque.
             if (double.Parse(value.ToString()) == 0)
-                return 0;
+                return 0.0;
             else
-                return 1;
+                return 1.0;
         }
 
         public object ConvertBack(object value, Type targetType,
