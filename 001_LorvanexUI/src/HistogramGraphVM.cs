@@ -607,6 +607,13 @@ namespace Lorvanex.UI
                             IsDownloading = false;
                         }));
                 });
+                worker.RunWorkerCompleted += (ss, ee) =>
+                {
+                    if (ee.Error != null)
+                    {
+                        dispatcher.BeginInvoke(new Action(() => { IsDownloading = false; }));
+                    }
+                };
                 worker.RunWorkerAsync();
             }
         }
@@ -654,11 +661,12 @@ namespace Lorvanex.UI
         private string ParseHistogram()
         {
             StringBuilder output = new StringBuilder();
-            // The row count comes from the first histogram alone. With 3 values in the first and 5
-            // in the second, only 3 rows are written and the second's last 2 are dropped. Shorter
-            // histograms leave empty tab-separated cells. An empty first histogram gives an empty
-            // file.
-            for (int i = 0; i < FirstHistogram.RawData.Count; i++)
+            // The row count comes from the longest histogram. Shorter
+            // histograms leave empty tab-separated cells. If all histograms are empty the
+            // file is empty.
+            int rowCount = Math.Max(Math.Max(FirstHistogram.RawData.Count, SecondHistogram.RawData.Count),
+                Math.Max(ThirdHistogram.RawData.Count, FourthHistogram.RawData.Count));
+            for (int i = 0; i < rowCount; i++)
             {
                 output.AppendLine(
                     RawValueAt(FirstHistogram, i) + "\t" +
