@@ -376,8 +376,8 @@ namespace Lorvanex.UI
             }
 
             cmd = CommsManager.Instance.GetModbuxCmdPfx("tbTemperatureFallbackValue", 0x03, 0x03, -1);
-            CommsManager.Instance.WriteRead(cmd, 0x09, out res);
-            if (res.Length >= 0x09)
+            CommsManager.Instance.WriteRead(cmd, 0x11, out res);
+            if (res.Length >= 0x11)
             {
                 x = BitConverter.ToSingle(res, 0x03);
                 MainWindow._MainWindow.arc.TemperatureFallbackValue = x.ToString(CultureInfo.InvariantCulture);
