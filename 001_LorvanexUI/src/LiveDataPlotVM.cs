@@ -403,36 +403,44 @@ namespace Lorvanex.UI
         }
         internal void SaveToFile(FrameworkElement chart, string fileName)
         {
-            // The timer is stopped and the calling thread blocks for 3 s before writing. The timer
-            // is not restarted here. A pass already running when Stop was called restarts it at
-            // its end.
+            // The timer is stopped and the calling thread blocks for 3 s before writing. If the
+            // timer was waiting, it is restarted after writing. A pass already running when Stop
+            // was called restarts it at its end.
+            bool wasEnabled = timer.Enabled;
             timer.Stop();
             Thread.Sleep(3000);
 
-            // Extension checks are case-sensitive. A ".csv" name gets tab-separated text.
-            if (fileName.EndsWith(".csv"))
+            try
             {
-                SaveToTxt(fileName);
-                return;
-            }
+                // Extension checks are case-sensitive. A ".csv" name gets tab-separated text.
+                if (fileName.EndsWith(".csv"))
+                {
+                    SaveToTxt(fileName);
+                    return;
+                }
 
-            if (fileName.EndsWith(".png"))
+                if (fileName.EndsWith(".png"))
+                {
+                    SaveToPng(chart, fileName);
+                    return;
+                }
+
+                if (fileName.EndsWith(".bmp"))
+                {
+                    SaveToBmp(chart, fileName);
+                    return;
+                }
+
+                // Any other name gets both a text file and a PNG, named name_yyyyMMdd_hhmmsstt, using
+                // a 12-hour clock with an AM/PM marker.
+                string currTime = DateTime.Now.ToString("yyyyMMdd_hhmmsstt");
+                SaveToTxt(fileName + "_" + currTime + ".txt");
+                SaveToPng(chart, fileName + "_" + currTime + ".png");
+            }
+            finally
             {
-                SaveToPng(chart, fileName);
-                return;
+                if (wasEnabled) timer.Start();
             }
-
-            if (fileName.EndsWith(".bmp"))
-            {
-                SaveToBmp(chart, fileName);
-                return;
-            }
-
-            // Any other name gets both a text file and a PNG, named name_yyyyMMdd_hhmmsstt, using
-            // a 12-hour clock with an AM/PM marker.
-            string currTime = DateTime.Now.ToString("yyyyMMdd_hhmmsstt");
-            SaveToTxt(fileName + "_" + currTime + ".txt");
-            SaveToPng(chart, fileName + "_" + currTime + ".png");
         }
         private void SaveToTxt(string fileName)
         {
@@ -457,14 +465,14 @@ namespace Lorvanex.UI
             csv.AppendLine(coloumnLabels);
 
             List<string> lines = new List<string>();
-            for (int i = 0; i < Var1Points.Count; i++)
+            for (int i = 0; i < (Var1Points?.Count ?? 0); i++)
             {
                 // Interpolation formats times and values with the current culture, so decimal
                 // commas can appear. The tab delimiter keeps them from splitting cells.
                 lines.Add($"{Var1Points[i].time}{delimeter}{Var1Points[i].value}{delimeter}");
             }
 
-            for (int i = 0; i < Var2Points.Count; i++)
+            for (int i = 0; i < (Var2Points?.Count ?? 0); i++)
             {
                 if (i >= lines.Count)
                 {
@@ -476,7 +484,7 @@ namespace Lorvanex.UI
                 }
             }
 
-            for (int i = 0; i < Var3Points.Count; i++)
+            for (int i = 0; i < (Var3Points?.Count ?? 0); i++)
             {
                 if (i >= lines.Count)
                 {
@@ -484,11 +492,11 @@ namespace Lorvanex.UI
                 }
                 else
                 {
-                    lines[i] = $"{lines[i]}{Var3Points[i].time}{delimeter}{Var3Points[i].value}{delimeter}";
+                    lines[i] = $"{PadToCells(lines[i], 4, delimeter)}{Var3Points[i].time}{delimeter}{Var3Points[i].value}{delimeter}";
                 }
             }
 
-            for (int i = 0; i < Var4Points.Count; i++)
+            for (int i = 0; i < (Var4Points?.Count ?? 0); i++)
             {
                 if (i >= lines.Count)
                 {
@@ -496,7 +504,7 @@ namespace Lorvanex.UI
                 }
                 else
                 {
-                    lines[i] = $"{lines[i]}{Var4Points[i].time}{delimeter}{Var4Points[i].value}{delimeter}";
+                    lines[i] = $"{PadToCells(lines[i], 6, delimeter)}{Var4Points[i].time}{delimeter}{Var4Points[i].value}{delimeter}";
                 }
             }
 
@@ -506,6 +514,15 @@ namespace Lorvanex.UI
             }
 
             return csv.ToString();
+        }
+        private string PadToCells(string line, int cells, string delimeter)
+        {
+            int count = line.Split(new[] { delimeter }, StringSplitOptions.None).Length - 1;
+            for (; count < cells; count++)
+            {
+                line += delimeter;
+            }
+            return line;
         }
         private void SaveToBmp(FrameworkElement chart, string fileName)
         {
