@@ -27,6 +27,7 @@ namespace Lorvanex.UI
             {
                 if(_logFilePath != null)
                 {
+                    Directory.CreateDirectory(Path.GetDirectoryName(newPath));
                     File.Move(_logFilePath, newPath);
                 }
             }
