@@ -255,7 +255,7 @@ namespace Lorvanex.UI
             btnWithoutLicence.IsEnabled = (true);
             btnUploadLicence.IsEnabled = (true);
             MainWindow._MainWindow.radBusyIndicator.IsBusy = (false);
-            if (_loginResult)
+            if (e.Error == null && _loginResult)
             {
                 // e.Result is set only on the success path, so it is read only when _loginResult
                 // is true.
