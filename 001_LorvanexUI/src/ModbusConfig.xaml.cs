@@ -203,15 +203,20 @@ namespace Lorvanex.UI
             {
             }
             string sslave = MainWindow._MainWindow.arc.ServicePortSlaveAddress;
+            // A value that does not parse as Int16, including the empty string the digit filter
+            // above leaves when the box held no digits, leaves the field as it is and sends nothing.
+            short parsedSlave;
+            if (!Int16.TryParse(sslave, out parsedSlave))
+            {
+                return;
+            }
 
             // The bound field is cleared first so the box stays empty until the read-back confirms
             // the new address.
             MainWindow._MainWindow.arc.ServicePortSlaveAddress = "";
             // The service-port register packs the address into bits 8-15 and fixed layout flags
             // below it. Example: address 5 gives 5<<8 = 1280, plus order 16 and mode 1 gives 1297.
-            // Int16.Parse throws on an empty or non-numeric string, and the digit filter above
-            // leaves an empty string when the box held no digits.
-            int slave = Int16.Parse(sslave) << 8;
+            int slave = parsedSlave << 8;
             int order = 16;
             int spacing = 0;
             int size = 0;
