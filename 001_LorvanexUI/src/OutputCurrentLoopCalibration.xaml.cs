@@ -68,9 +68,9 @@ namespace Lorvanex.UI
                 {
                     if (item[i].IsFocused)
                     {
-                        // Set point from the array index: index 0 gives 4, index 2 gives 12, index
-                        // 4 gives 20.
-                        int value = (i * 4) + 4;
+                        // Set point from the array index, the "after" boxes repeating the "before"
+                        // ones: index 0 or 5 gives 4, index 2 or 7 gives 12, index 4 or 9 gives 20.
+                        int value = ((i % 5) * 4) + 4;
                         SetValue(item[i], clIndex, value);
                     }
                 }
@@ -197,10 +197,9 @@ namespace Lorvanex.UI
             }
             catch (Exception ex)
             {
-                // Shows the error, then rethrows it out of the click handler, so no scale or
-                // offset is computed.
+                // Shows the error and returns, so no scale or offset is computed.
                 MessageBox.Show(ex.Message);
-                throw;
+                return;
             }
 
             // The measured readings are passed as the method's x and the set points as its y.
@@ -215,7 +214,7 @@ namespace Lorvanex.UI
         /// <summary>
         /// Reads the five "before" boxes of a channel and writes each parsed value back in
         /// invariant form, so the box then shows '.' as the separator. A box that fails to parse
-        /// gets 0, both in the result and back in the box. An index outside 1 to 6 returns five
+        /// throws a FormatException and keeps its text. An index outside 1 to 6 returns five
         /// zeros and leaves every box unchanged.
         /// </summary>
         private float[] GetYValues(int clIndex)
@@ -229,23 +228,23 @@ namespace Lorvanex.UI
                         // the current culture. On a comma culture, "4.02" becomes "4,02" before
                         // parsing.
                         CL1_4_b.Text = SetCorrectDecimalSeparator(CL1_4_b.Text);
-                        float.TryParse(CL1_4_b.Text, out yValues[0]);
+                        if (!float.TryParse(CL1_4_b.Text, out yValues[0])) throw new FormatException();
                         CL1_4_b.Text = yValues[0].ToString(CultureInfo.InvariantCulture);
 
                         CL1_8_b.Text = SetCorrectDecimalSeparator(CL1_8_b.Text);
-                        float.TryParse(CL1_8_b.Text, out yValues[1]);
+                        if (!float.TryParse(CL1_8_b.Text, out yValues[1])) throw new FormatException();
                         CL1_8_b.Text = yValues[1].ToString(CultureInfo.InvariantCulture);
 
                         CL1_12_b.Text = SetCorrectDecimalSeparator(CL1_12_b.Text);
-                        float.TryParse(CL1_12_b.Text, out yValues[2]);
+                        if (!float.TryParse(CL1_12_b.Text, out yValues[2])) throw new FormatException();
                         CL1_12_b.Text = yValues[2].ToString(CultureInfo.InvariantCulture);
 
                         CL1_16_b.Text = SetCorrectDecimalSeparator(CL1_16_b.Text);
-                        float.TryParse(CL1_16_b.Text, out yValues[3]);
+                        if (!float.TryParse(CL1_16_b.Text, out yValues[3])) throw new FormatException();
                         CL1_16_b.Text = yValues[3].ToString(CultureInfo.InvariantCulture);
 
                         CL1_20_b.Text = SetCorrectDecimalSeparator(CL1_20_b.Text);
-                        float.TryParse(CL1_20_b.Text, out yValues[4]);
+                        if (!float.TryParse(CL1_20_b.Text, out yValues[4])) throw new FormatException();
                         CL1_20_b.Text = yValues[4].ToString(CultureInfo.InvariantCulture);
 
                         break;
@@ -253,23 +252,23 @@ namespace Lorvanex.UI
                 case 2:
                     {
                         CL2_4_b.Text = SetCorrectDecimalSeparator(CL2_4_b.Text);
-                        float.TryParse(CL2_4_b.Text, out yValues[0]);
+                        if (!float.TryParse(CL2_4_b.Text, out yValues[0])) throw new FormatException();
                         CL2_4_b.Text = yValues[0].ToString(CultureInfo.InvariantCulture);
 
                         CL2_8_b.Text = SetCorrectDecimalSeparator(CL2_8_b.Text);
-                        float.TryParse(CL2_8_b.Text, out yValues[1]);
+                        if (!float.TryParse(CL2_8_b.Text, out yValues[1])) throw new FormatException();
                         CL2_8_b.Text = yValues[1].ToString(CultureInfo.InvariantCulture);
 
                         CL2_12_b.Text = SetCorrectDecimalSeparator(CL2_12_b.Text);
-                        float.TryParse(CL2_12_b.Text, out yValues[2]);
+                        if (!float.TryParse(CL2_12_b.Text, out yValues[2])) throw new FormatException();
                         CL2_12_b.Text = yValues[2].ToString(CultureInfo.InvariantCulture);
 
                         CL2_16_b.Text = SetCorrectDecimalSeparator(CL2_16_b.Text);
-                        float.TryParse(CL2_16_b.Text, out yValues[3]);
+                        if (!float.TryParse(CL2_16_b.Text, out yValues[3])) throw new FormatException();
                         CL2_16_b.Text = yValues[3].ToString(CultureInfo.InvariantCulture);
 
                         CL2_20_b.Text = SetCorrectDecimalSeparator(CL2_20_b.Text);
-                        float.TryParse(CL2_20_b.Text, out yValues[4]);
+                        if (!float.TryParse(CL2_20_b.Text, out yValues[4])) throw new FormatException();
                         CL2_20_b.Text = yValues[4].ToString(CultureInfo.InvariantCulture);
 
                         break;
@@ -277,23 +276,23 @@ namespace Lorvanex.UI
                 case 3:
                     {
                         CL3_4_b.Text = SetCorrectDecimalSeparator(CL3_4_b.Text);
-                        float.TryParse(CL3_4_b.Text, out yValues[0]);
+                        if (!float.TryParse(CL3_4_b.Text, out yValues[0])) throw new FormatException();
                         CL3_4_b.Text = yValues[0].ToString(CultureInfo.InvariantCulture);
 
                         CL3_8_b.Text = SetCorrectDecimalSeparator(CL3_8_b.Text);
-                        float.TryParse(CL3_8_b.Text, out yValues[1]);
+                        if (!float.TryParse(CL3_8_b.Text, out yValues[1])) throw new FormatException();
                         CL3_8_b.Text = yValues[1].ToString(CultureInfo.InvariantCulture);
 
                         CL3_12_b.Text = SetCorrectDecimalSeparator(CL3_12_b.Text);
-                        float.TryParse(CL3_12_b.Text, out yValues[2]);
+                        if (!float.TryParse(CL3_12_b.Text, out yValues[2])) throw new FormatException();
                         CL3_12_b.Text = yValues[2].ToString(CultureInfo.InvariantCulture);
 
                         CL3_16_b.Text = SetCorrectDecimalSeparator(CL3_16_b.Text);
-                        float.TryParse(CL3_16_b.Text, out yValues[3]);
+                        if (!float.TryParse(CL3_16_b.Text, out yValues[3])) throw new FormatException();
                         CL3_16_b.Text = yValues[3].ToString(CultureInfo.InvariantCulture);
 
                         CL3_20_b.Text = SetCorrectDecimalSeparator(CL3_20_b.Text);
-                        float.TryParse(CL3_20_b.Text, out yValues[4]);
+                        if (!float.TryParse(CL3_20_b.Text, out yValues[4])) throw new FormatException();
                         CL3_20_b.Text = yValues[4].ToString(CultureInfo.InvariantCulture);
 
                         break;
@@ -301,23 +300,23 @@ namespace Lorvanex.UI
                 case 4:
                     {
                         CL4_4_b.Text = SetCorrectDecimalSeparator(CL4_4_b.Text);
-                        float.TryParse(CL4_4_b.Text, out yValues[0]);
+                        if (!float.TryParse(CL4_4_b.Text, out yValues[0])) throw new FormatException();
                         CL4_4_b.Text = yValues[0].ToString(CultureInfo.InvariantCulture);
 
                         CL4_8_b.Text = SetCorrectDecimalSeparator(CL4_8_b.Text);
-                        float.TryParse(CL4_8_b.Text, out yValues[1]);
+                        if (!float.TryParse(CL4_8_b.Text, out yValues[1])) throw new FormatException();
                         CL4_8_b.Text = yValues[1].ToString(CultureInfo.InvariantCulture);
 
                         CL4_12_b.Text = SetCorrectDecimalSeparator(CL4_12_b.Text);
-                        float.TryParse(CL4_12_b.Text, out yValues[2]);
+                        if (!float.TryParse(CL4_12_b.Text, out yValues[2])) throw new FormatException();
                         CL4_12_b.Text = yValues[2].ToString(CultureInfo.InvariantCulture);
 
                         CL4_16_b.Text = SetCorrectDecimalSeparator(CL4_16_b.Text);
-                        float.TryParse(CL4_16_b.Text, out yValues[3]);
+                        if (!float.TryParse(CL4_16_b.Text, out yValues[3])) throw new FormatException();
                         CL4_16_b.Text = yValues[3].ToString(CultureInfo.InvariantCulture);
 
                         CL4_20_b.Text = SetCorrectDecimalSeparator(CL4_20_b.Text);
-                        float.TryParse(CL4_20_b.Text, out yValues[4]);
+                        if (!float.TryParse(CL4_20_b.Text, out yValues[4])) throw new FormatException();
                         CL4_20_b.Text = yValues[4].ToString(CultureInfo.InvariantCulture);
 
                         break;
@@ -325,23 +324,23 @@ namespace Lorvanex.UI
                 case 5:
                     {
                         CL5_4_b.Text = SetCorrectDecimalSeparator(CL5_4_b.Text);
-                        float.TryParse(CL5_4_b.Text, out yValues[0]);
+                        if (!float.TryParse(CL5_4_b.Text, out yValues[0])) throw new FormatException();
                         CL5_4_b.Text = yValues[0].ToString(CultureInfo.InvariantCulture);
 
                         CL5_8_b.Text = SetCorrectDecimalSeparator(CL5_8_b.Text);
-                        float.TryParse(CL5_8_b.Text, out yValues[1]);
+                        if (!float.TryParse(CL5_8_b.Text, out yValues[1])) throw new FormatException();
                         CL5_8_b.Text = yValues[1].ToString(CultureInfo.InvariantCulture);
 
                         CL5_12_b.Text = SetCorrectDecimalSeparator(CL5_12_b.Text);
-                        float.TryParse(CL5_12_b.Text, out yValues[2]);
+                        if (!float.TryParse(CL5_12_b.Text, out yValues[2])) throw new FormatException();
                         CL5_12_b.Text = yValues[2].ToString(CultureInfo.InvariantCulture);
 
                         CL5_16_b.Text = SetCorrectDecimalSeparator(CL5_16_b.Text);
-                        float.TryParse(CL5_16_b.Text, out yValues[3]);
+                        if (!float.TryParse(CL5_16_b.Text, out yValues[3])) throw new FormatException();
                         CL5_16_b.Text = yValues[3].ToString(CultureInfo.InvariantCulture);
 
                         CL5_20_b.Text = SetCorrectDecimalSeparator(CL5_20_b.Text);
-                        float.TryParse(CL5_20_b.Text, out yValues[4]);
+                        if (!float.TryParse(CL5_20_b.Text, out yValues[4])) throw new FormatException();
                         CL5_20_b.Text = yValues[4].ToString(CultureInfo.InvariantCulture);
 
                         break;
@@ -349,23 +348,23 @@ namespace Lorvanex.UI
                 case 6:
                     {
                         CL6_4_b.Text = SetCorrectDecimalSeparator(CL6_4_b.Text);
-                        float.TryParse(CL6_4_b.Text, out yValues[0]);
+                        if (!float.TryParse(CL6_4_b.Text, out yValues[0])) throw new FormatException();
                         CL6_4_b.Text = yValues[0].ToString(CultureInfo.InvariantCulture);
 
                         CL6_8_b.Text = SetCorrectDecimalSeparator(CL6_8_b.Text);
-                        float.TryParse(CL6_8_b.Text, out yValues[1]);
+                        if (!float.TryParse(CL6_8_b.Text, out yValues[1])) throw new FormatException();
                         CL6_8_b.Text = yValues[1].ToString(CultureInfo.InvariantCulture);
 
                         CL6_12_b.Text = SetCorrectDecimalSeparator(CL6_12_b.Text);
-                        float.TryParse(CL6_12_b.Text, out yValues[2]);
+                        if (!float.TryParse(CL6_12_b.Text, out yValues[2])) throw new FormatException();
                         CL6_12_b.Text = yValues[2].ToString(CultureInfo.InvariantCulture);
 
                         CL6_16_b.Text = SetCorrectDecimalSeparator(CL6_16_b.Text);
-                        float.TryParse(CL6_16_b.Text, out yValues[3]);
+                        if (!float.TryParse(CL6_16_b.Text, out yValues[3])) throw new FormatException();
                         CL6_16_b.Text = yValues[3].ToString(CultureInfo.InvariantCulture);
 
                         CL6_20_b.Text = SetCorrectDecimalSeparator(CL6_20_b.Text);
-                        float.TryParse(CL6_20_b.Text, out yValues[4]);
+                        if (!float.TryParse(CL6_20_b.Text, out yValues[4])) throw new FormatException();
                         CL6_20_b.Text = yValues[4].ToString(CultureInfo.InvariantCulture);
 
                         break;
