@@ -648,6 +648,7 @@ namespace Lorvanex.UI
 			if (available_to_close == false)
 			{
 				e.Cancel = true;
+				log_regs_list = get_log_regs_list();
 				this.Hide();
 			}
 		}
