@@ -393,6 +393,15 @@ namespace Lorvanex.UI
                     IsDownloading = false;
                 }));
             };
+            bw.RunWorkerCompleted += (ss, ee) =>
+            {
+                if (ee.Error == null) return;
+                Debug.WriteLine(ee.Error);
+                dispatcher.BeginInvoke(new Action(() =>
+                {
+                    IsDownloading = false;
+                }));
+            };
             bw.RunWorkerAsync();
         }
 
