@@ -4,6 +4,7 @@ using System.Text;
 using System.IO;
 using System.Windows;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 namespace Lorvanex.UI
 {
@@ -217,7 +218,7 @@ namespace Lorvanex.UI
                 // The start and end markers are checked on the same line, so a line that holds the
                 // end marker is never searched. Matching uses Contains, so a keyword also matches
                 // longer keys that include it, and the last matching line wins. NaN means not
-                // found or not parsable. double.TryParse uses the current culture's decimal
+                // found or not parsable. double.TryParse uses the invariant culture's decimal
                 // separator.
                 if (line.Contains("<DIAGNOSTICS>"))
                 {
@@ -232,7 +233,7 @@ namespace Lorvanex.UI
                     string[] elements = line.TrimEnd().Split('\t');
                     // Split always returns at least one element, so elements[0] exists even for an
                     // empty line.
-                    if (elements[0].Contains(keyWord) && elements.Length > 1 && double.TryParse(elements[1], out double value))
+                    if (elements[0].Contains(keyWord) && elements.Length > 1 && double.TryParse(elements[1], NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out double value))
                     {
                         parameter = value;
                     }
