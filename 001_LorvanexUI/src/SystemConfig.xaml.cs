@@ -336,13 +336,16 @@ namespace Lorvanex.UI
             {
                 double ddInput;
                 TimeSpan timeSpan;
-                // TimeSpan parsing accepts "h:mm". For example, "6:30" gives TotalHours = 6.5 and
-                // "7" gives 7. Text that does not parse sends 0 instead of being rejected.
+                // TimeSpan parsing accepts "h:mm", and a bare number is taken as hours. For
+                // example, "6:30" gives TotalHours = 6.5 and "7" gives 7. Text that does not parse
+                // sends 0 instead of being rejected.
                 bool parsed = TimeSpan.TryParse(((TextBox)sender).Text, CultureInfo.InvariantCulture, out timeSpan);
                 if (parsed)
                     ddInput = timeSpan.TotalHours;
                 else
                     ddInput = 0;
+                if (double.TryParse(((TextBox)sender).Text, NumberStyles.Float, CultureInfo.InvariantCulture, out double hours))
+                    ddInput = hours;
                 ((TextBox)sender).Text = "";
                 using (BackgroundWorker backgroundWorker1 = new BackgroundWorker())
                 {
@@ -362,11 +365,12 @@ namespace Lorvanex.UI
 
                         System.Threading.Thread.Sleep(1000);
 
-                        // Only the first register is read back after 1 s. It has no length check,
-                        // so a short reply makes ToSingle throw.
+                        // Only the first register is read back after 1 s. A short reply keeps
+                        // the old display.
                         cmd = CommsManager.Instance.GetModbuxCmdPfx("iAcc24hLogHour", 3, 1);
                         CommsManager.Instance.WriteRead(cmd, 9, out result);
-                        MainWindow._MainWindow.arc.tb24hTotalizerResetTime = BitConverter.ToSingle(result, 3).ToString();
+                        if (result.Length >= 9)
+                            MainWindow._MainWindow.arc.tb24hTotalizerResetTime = BitConverter.ToSingle(result, 3).ToString();
 
 
 
@@ -638,6 +642,12 @@ namespace Lorvanex.UI
         private void RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             MainWindow._MainWindow.radBusyIndicator.IsBusy = false;
+            if (e.Error != null)
+            {
+                MainWindow._MainWindow.arc.IsBlinking = false;
+                MainWindow._MainWindow.arc.pbUploadRegistersValuesFromFileValue = 0;
+                System.Windows.MessageBox.Show(e.Error.Message);
+            }
         }
 
         /// <summary>
@@ -722,7 +732,7 @@ namespace Lorvanex.UI
             cmd = CommsManager.Instance.GetModbuxCmdPfx("tbInstrumentDateTime", 3, 6);
             // Six floats give 29 bytes, in the order year, month, day, hour, minute, second.
             // Values outside DateTime ranges, such as zeros from a cleared clock, make the
-            // constructor throw.
+            // constructor throw, and the old display is kept.
             CommsManager.Instance.WriteRead(cmd, 29, out result);
             if (result.Length >= 29)
             {
@@ -732,8 +742,14 @@ namespace Lorvanex.UI
                 float f4 = BitConverter.ToSingle(result, 15);
                 float f5 = BitConverter.ToSingle(result, 19);
                 float f6 = BitConverter.ToSingle(result, 23);
-                DateTime dt = new DateTime((int)f1, (int)f2, (int)f3, (int)f4, (int)f5, (int)f6);
-                MainWindow._MainWindow.arc.InstrumentDateTime = dt.ToString("HH:mm:ss dd.MM.yyyy");
+                try
+                {
+                    DateTime dt = new DateTime((int)f1, (int)f2, (int)f3, (int)f4, (int)f5, (int)f6);
+                    MainWindow._MainWindow.arc.InstrumentDateTime = dt.ToString("HH:mm:ss dd.MM.yyyy");
+                }
+                catch (ArgumentOutOfRangeException)
+                {
+                }
             }
             // The PC time is captured after the instrument read, so the two clocks can be compared
             // side by side.
