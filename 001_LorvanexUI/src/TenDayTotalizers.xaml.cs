@@ -40,11 +40,13 @@ namespace Lorvanex.UI
                 var txt = ((TextBox)sender).Text;
                 
                 // Parsing uses the invariant culture, so "6:30" becomes 6.5 hours. A bare number
-                // such as "6" parses as 6 days, giving 144 hours. Text that does not parse is sent
+                // such as "6" is taken as a number of hours. Text that does not parse is sent
                 // as 0.
                 if (!TimeSpan.TryParse(txt, CultureInfo.InvariantCulture, out TimeSpan output))
                     output = new TimeSpan(0);
                 double inputValue = output.TotalHours;
+                if (double.TryParse(txt, NumberStyles.Float, CultureInfo.InvariantCulture, out double hours))
+                    inputValue = hours;
 
                 ((TextBox)sender).Text = "";
                 // The Modbus exchange runs off the UI thread so the one-second wait below does not
@@ -79,7 +81,8 @@ namespace Lorvanex.UI
                         // The float starts after the address, function and byte-count bytes, at
                         // offset 3. The displayed reset time is what the meter reports, not what
                         // was typed.
-                        MainWindow._MainWindow.arc.tb24hTotalizerResetTime = BitConverter.ToSingle(buffdata, 3).ToString();
+                        if (buffdata.Length >= 9)
+                            MainWindow._MainWindow.arc.tb24hTotalizerResetTime = BitConverter.ToSingle(buffdata, 3).ToString();
                         MainWindow._MainWindow.arc.IsBlinking = false;
                         CommsManager.Instance.TextInformation(0);
                         // AnalyzeComEnd receives the index from AnalyzeComStart, so the two calls
@@ -238,6 +241,15 @@ namespace Lorvanex.UI
                         else
                             MessageBox.Show(Properties.Resources.DataLoggingMessage3);
                     }));
+                };
+                bw.RunWorkerCompleted += delegate (object sc, RunWorkerCompletedEventArgs ce)
+                {
+                    if (ce.Error != null)
+                    {
+                        MainWindow._MainWindow.arc.IsBlinking = false;
+                        ((Telerik.Windows.Controls.RadButton)sender).IsEnabled = true;
+                        MessageBox.Show(Properties.Resources.DataLoggingMessage3);
+                    }
                 };
                 bw.RunWorkerAsync();
             }
