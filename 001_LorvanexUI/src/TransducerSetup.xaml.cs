@@ -127,9 +127,8 @@ namespace Lorvanex.UI
                 // The raw text, not the reformatted one, is what gets passed on to UserKeyDown.
                 // The text box itself gets the formatted form.
                 string strValue = ((TextBox)sender).Text;
-                // The parse uses the current culture. So on a comma-decimal system "12.05" may not
-                // parse as meant.
-                if (float.TryParse(strValue, out Value))
+                // The parse takes '.' or ',' as the decimal separator, whatever the culture.
+                if (float.TryParse(strValue.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out Value))
                 {
                     // This splits the same way Refresh does. For example, 7.3 becomes "007D-30".
                     int intTransducer = (int)Math.Floor(Value);
@@ -156,7 +155,7 @@ namespace Lorvanex.UI
             {
                 float Value = 0;
                 string strValue = ((TextBox)sender).Text;
-                if (float.TryParse(strValue, out Value))
+                if (float.TryParse(strValue.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out Value))
                 {
                     int intTransducer = (int)Math.Floor(Value);
                     double doubleFrequency = Value - Math.Floor(Value);
@@ -187,7 +186,7 @@ namespace Lorvanex.UI
             {
                 float Value = 0;
                 string strValue = ((TextBox)sender).Text;
-                if (float.TryParse(strValue, out Value))
+                if (float.TryParse(strValue.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out Value))
                 {
                     int intTransducer = (int)Math.Floor(Value);
                     double doubleFrequency = Value - Math.Floor(Value);
@@ -212,7 +211,7 @@ namespace Lorvanex.UI
             {
                 float Value = 0;
                 string strValue = ((TextBox)sender).Text;
-                if (float.TryParse(strValue, out Value))
+                if (float.TryParse(strValue.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out Value))
                 {
                     int intTransducer = (int)Math.Floor(Value);
                     double doubleFrequency = Value - Math.Floor(Value);
