@@ -247,9 +247,9 @@ namespace Lorvanex.UI
             this.bStart.IsEnabled = true;
             bRefreshDSP.IsEnabled = true;
             string color;
-            // e.Result is always a bool here, because DoWork assigns it on every path. An
-            // exception in DoWork would make this cast throw instead.
-            if ((bool)e.Result)
+            // e.Result is a bool whenever DoWork completes, because it assigns it on every path.
+            // An exception in DoWork is checked first and counts as a failed step.
+            if (e.Error == null && (bool)e.Result)
             {          
                 color = "green";
                 // The next data-download step becomes available only after a verified upload and
@@ -391,6 +391,12 @@ namespace Lorvanex.UI
 
         private void bgw1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                logger.LogLine(e.Error.Message, true);
+                bRefreshDSP.IsEnabled = true;
+                return;
+            }
             float f = (float)e.Result;
             this.tbFWVersion.Text = string.Format("{0:0.0000}", f);
 
