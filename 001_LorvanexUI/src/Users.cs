@@ -60,7 +60,7 @@ namespace Lorvanex.UI
             var list = new List<UserDetails>();
             try
             {
-                var conn = new SQLiteConnection("Data Source=" + DataLayer.databaseFile + ";Version=3;");
+                using var conn = new SQLiteConnection("Data Source=" + DataLayer.databaseFile + ";Version=3;");
                 conn.Open();
 
                 var cmd = conn.CreateCommand();
@@ -68,7 +68,7 @@ namespace Lorvanex.UI
                 "                Password, \r\n" +
                 "                AccessLevel FROM Users;";
 
-                var read = cmd.ExecuteReader();
+                using var read = cmd.ExecuteReader();
                 while (read.Read())
                 {
                     var readUser = new UserDetails
