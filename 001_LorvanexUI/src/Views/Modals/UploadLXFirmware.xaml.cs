@@ -58,9 +58,9 @@ namespace Lorvanex.UI.Views.Modals
 			// PortName cannot be changed while the port is open, so it is closed first. Close on a
 			// port that is not open does nothing.
 			this.comPort.Close();
-			this.comPort.PortName = text;
 			try
 			{
+				this.comPort.PortName = text;
 				this.comPort.Open();
 			}
 			catch (Exception ex)
@@ -87,6 +87,11 @@ namespace Lorvanex.UI.Views.Modals
 
 		private void bUploadFW_Click(object sender, RoutedEventArgs e)
 		{
+			if (this.bgw1.IsBusy || this.bgw.IsBusy)
+			{
+				this.rtbProgressDetails.AppendText("Upload already in progress\n");
+				return;
+			}
 			string filePath = UploadLXFirmware.GetFilePath("FW");
 			// An empty path means the dialog was cancelled.
 			if (filePath == string.Empty)
@@ -106,6 +111,11 @@ namespace Lorvanex.UI.Views.Modals
 
 		private void bUploadFPGA_Click(object sender, RoutedEventArgs e)
 		{
+			if (this.bgw1.IsBusy || this.bgw.IsBusy)
+			{
+				this.rtbProgressDetails.AppendText("Upload already in progress\n");
+				return;
+			}
 			if (MessageBox.Show("You are about to perform FPGA upload, are you sure?", "Question", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.No)
 			{
 				return;
@@ -169,12 +179,16 @@ namespace Lorvanex.UI.Views.Modals
 			this.bgw.ReportProgress(0);
 			do
 			{
+				// The queued log lines read copies, because the loop moves offset and counter on
+				// before they run.
+				int chunkOffset = offset;
+				int chunkCount = counter;
 				if (counter > defaultsizeOfBunch)
 				{
 					this.comPort.Write(dataAsArray, offset, defaultsizeOfBunch);
 					base.Dispatcher.BeginInvoke(new Action(delegate()
 					{
-						this.rtbProgressDetails.AppendText("[TX] " + new string(dataAsArray, offset, defaultsizeOfBunch) + "\n");
+						this.rtbProgressDetails.AppendText("[TX] " + new string(dataAsArray, chunkOffset, defaultsizeOfBunch) + "\n");
 					}), new object[0]);
 					for (int i = 0; i < 50; i++)
 					{
@@ -199,7 +213,7 @@ namespace Lorvanex.UI.Views.Modals
 					this.comPort.Write(dataAsArray, offset, counter);
 					base.Dispatcher.BeginInvoke(new Action(delegate()
 					{
-						this.rtbProgressDetails.AppendText("[TX] " + new string(dataAsArray, offset, counter) + "\n");
+						this.rtbProgressDetails.AppendText("[TX] " + new string(dataAsArray, chunkOffset, chunkCount) + "\n");
 					}), new object[0]);
 					// The last, shorter chunk gets up to 500 × 10 ms = 5 s for its echo.
 					for (int i = 0; i < 500; i++)
@@ -210,7 +224,7 @@ namespace Lorvanex.UI.Views.Modals
 							this.comPort.Read(temp2, 0, counter);
 							base.Dispatcher.BeginInvoke(new Action(delegate()
 							{
-								this.rtbProgressDetails.AppendText("[RX] " + new string(temp2, 0, counter) + "\n");
+								this.rtbProgressDetails.AppendText("[RX] " + new string(temp2, 0, chunkCount) + "\n");
 							}), new object[0]);
 							break;
 						}
@@ -242,6 +256,11 @@ namespace Lorvanex.UI.Views.Modals
 
 		private void bgw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
+			if (e.Error != null)
+			{
+				this.rtbProgressDetails.AppendText("Upload failed: " + e.Error.Message + "\n");
+				return;
+			}
 			this.rtbProgressDetails.AppendText("Upload completed!\n");
 			// Blocks the UI thread for 3 s so the device's final output is buffered before it is
 			// read and logged.
@@ -447,6 +466,11 @@ namespace Lorvanex.UI.Views.Modals
 
 		private void bgw1_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
+			if (e.Error != null)
+			{
+				this.rtbProgressDetails.AppendText("Communication failed: " + e.Error.Message + "\nUpload of firmware will NOT started\n");
+				return;
+			}
 			bool communicationStarted = (bool)e.Result;
 			// This 2 s pause runs on the UI thread before the file stream begins, giving the
 			// device time after its prompt.
