@@ -273,8 +273,7 @@ namespace Lorvanex.UI
                 CommsManager.Instance.WriteRead(cmdString, 9, out arr);
                 if (arr.Length >= 9)
                 {
-                    var tmp = BitConverter.ToSingle(arr, 3);
-                    MainWindow._MainWindow.arc.DspVersion = tmp;
+                    MainWindow._MainWindow.arc.DspVersion = BitConverter.ToSingle(arr, 3);
                     // This exits the loop after the first good reply. On failures retry2 counts
                     // 0..3, so there are at most four attempts. NaN marks "no reply" for the check
                     // below.
@@ -1972,8 +1971,7 @@ namespace Lorvanex.UI
                     continue;
                 }
 
-                var cB28 = cbTmpCnt1;
-                MainWindow._MainWindow.arc.cbPulse1Variable = cB28;
+                MainWindow._MainWindow.arc.cbPulse1Variable = cbTmpCnt1;
                 break;
             }
         }
@@ -1994,8 +1992,7 @@ namespace Lorvanex.UI
                     continue;
                 }
 
-                var cbTmpCnt2 = cbTmpCnt;
-                MainWindow._MainWindow.arc.cbPulse2Variable = cbTmpCnt2;
+                MainWindow._MainWindow.arc.cbPulse2Variable = cbTmpCnt;
                 break;
             }
         }
