@@ -976,8 +976,7 @@ public partial class Calibration
                 int registerAddress = address++;
                 // Line format is name;value;address. IsCalboxDataFileCorrect reads the value back
                 // from field index 1.
-                string tempString = $"{registerName};{value};{registerAddress}";
-                tempCalibrationData[loopCommands] = tempString;
+                tempCalibrationData[loopCommands] = $"{registerName};{value};{registerAddress}";
                 table1LastElementNumber++;
             }
 
@@ -1002,10 +1001,9 @@ public partial class Calibration
                 value = BitConverter.ToSingle(readingResult, 3 + (loopCommands * 4));
                 string registerName = CommsManager.InstanceCalBox.Cmd.ModbusCmd.FirstOrDefault(x => x.Value == address).Key;
                 int registerAddress = address++;
-                string tempString = $"{registerName};{value};{registerAddress}";
                 // The offset is table1LastElementNumber, so this block follows the first one only
                 // when the first read succeeded.
-                tempCalibrationData[loopCommands + table1LastElementNumber] = tempString;
+                tempCalibrationData[loopCommands + table1LastElementNumber] = $"{registerName};{value};{registerAddress}";
             }
 
             wasRead = true;
