@@ -352,7 +352,7 @@ namespace Lorvanex.UI
             {
                 bw.DoWork += (ss, ee) =>
                 {
-                    string actVal, checkVal;
+                    string checkVal;
                     int attempts = 0;
                     bool success;
                     string result = Properties.Resources.ZeroPointLabelMessage2 + "\r\n\r\n";
@@ -380,11 +380,10 @@ namespace Lorvanex.UI
                                 byte[] msg_rxBuff;
                                 CommsManager.Instance.WriteRead(modbuxRegCmd, 8, out msg_rxBuff);
 
-                                actVal = registerVal;
                                 // VerifyRawAddress reads the register back. It returns the string
                                 // "error" when verification fails, and otherwise returns the value
                                 // to show.
-                                checkVal = CommsManager.Instance.VerifyRawAddress(registerID, 3, 1, actVal);
+                                checkVal = CommsManager.Instance.VerifyRawAddress(registerID, 3, 1, registerVal);
                                 if (checkVal == "error")
                                 {
                                     attempts++;
