@@ -218,8 +218,7 @@ namespace Lorvanex.UI
 
         internal void AddParameter(string parameterName, string value, string group, string type)
         {
-            Parameter p = new Parameter(parameterName, value, group, type);
-            AddParameter(p);
+            AddParameter(new Parameter(parameterName, value, group, type));
         }
 
         internal void AddParameter(string parameterName, bool? value, string group, string type)
@@ -238,8 +237,7 @@ namespace Lorvanex.UI
                 val = "-1";
             }
 
-            Parameter p = new Parameter(parameterName, val, group, type);
-            AddParameter(p);
+            AddParameter(new Parameter(parameterName, val, group, type));
         }
 
         /// <summary>
