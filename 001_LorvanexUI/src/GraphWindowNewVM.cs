@@ -78,38 +78,38 @@ namespace Lorvanex.UI {
         /// Any channel_number other than 1 selects channel 2, e.g. 0 or 3 both give index 3.
         /// </summary>
         public void Cw(int channel_number) {
-            Content = controlsList[ channel_number == 1 ? 2 : 3 ];
+            Content = controlsList[ channel_number == 1 ? (int)ControlIndex.Cw_CH1 : (int)ControlIndex.Cw_CH2 ];
         }
 
         public void Chirp(int channel_number) {
-            Content = controlsList[channel_number == 1 ? 0 : 1];
+            Content = controlsList[channel_number == 1 ? (int)ControlIndex.Chirp_CH1 : (int)ControlIndex.Chirp_CH2];
         }
 
         public void Corr(int channel_number) {
-            Content = controlsList[channel_number == 1 ? 4 : 5];
+            Content = controlsList[channel_number == 1 ? (int)ControlIndex.Corr_CH1 : (int)ControlIndex.Corr_CH2];
         }
 
         /// <summary>
         /// SC, OC and PattQual show the Sig_unfilt, Sig_filt and Corr_FP signals respectively.
         /// </summary>
         public void SC(int channel_number) {
-            Content = controlsList[channel_number == 1 ? 7 : 8];
+            Content = controlsList[channel_number == 1 ? (int)ControlIndex.SC_CH1 : (int)ControlIndex.SC_CH2];
         }
 
         public void OC(int channel_number) {
-            Content = controlsList[channel_number == 1 ? 9 : 10];
+            Content = controlsList[channel_number == 1 ? (int)ControlIndex.OC_CH1 : (int)ControlIndex.OC_CH2];
         }
 
         public void PattQual(int channel_number) {
-            Content = controlsList[channel_number == 1 ? 11 : 12];
+            Content = controlsList[channel_number == 1 ? (int)ControlIndex.PattQual_CH1 : (int)ControlIndex.PattQual_CH2];
         }
 
         public void LiveData() {
-            Content = controlsList[6];
+            Content = controlsList[(int)ControlIndex.LiveData];
         }
 
         public void Histogram() {
-            Content = controlsList[13];
+            Content = controlsList[(int)ControlIndex.Histogram];
         }
 
         protected virtual void OnPropertyChanged(string propertyName) =>
