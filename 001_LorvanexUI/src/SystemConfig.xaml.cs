@@ -130,7 +130,7 @@ namespace Lorvanex.UI
                 return;
             // Items are KeyValuePair<int,string>. The Key is the device code sent in the write.
             // GetValueOrDefault yields Key 0 if the item has another type.
-            int iiVelocityUnit = (int)(cbVelocityUnit.SelectedItem as KeyValuePair<int, string>?).GetValueOrDefault().Key;
+            int iiVelocityUnit = (cbVelocityUnit.SelectedItem as KeyValuePair<int, string>?).GetValueOrDefault().Key;
             // Setting the value to -1 first clears the selection until the callback supplies the
             // value the instrument confirms. ClearView uses the same -1 as "no value".
             MainWindow._MainWindow.arc.VelocityUnitValue = -1;
@@ -148,7 +148,7 @@ namespace Lorvanex.UI
         {
             if (cbVolumeUnit.SelectedItem == null)
                 return;
-            int iiVolumeUnit = (int)(cbVolumeUnit.SelectedItem as KeyValuePair<int, string>?).GetValueOrDefault().Key;
+            int iiVolumeUnit = (cbVolumeUnit.SelectedItem as KeyValuePair<int, string>?).GetValueOrDefault().Key;
 
             MainWindow._MainWindow.arc.VolumeUnitValue = -1;
             MainWindow._MainWindow.UserDropDownClosed(iiVolumeUnit, "cbVolumeUnit", delegate (float x)
@@ -185,7 +185,7 @@ namespace Lorvanex.UI
         {
             if (cbVolumeFlow.SelectedItem == null)
                 return;
-            int iiVolumeFlow = (int)(cbVolumeFlow.SelectedItem as KeyValuePair<int, string>?).GetValueOrDefault().Key;
+            int iiVolumeFlow = (cbVolumeFlow.SelectedItem as KeyValuePair<int, string>?).GetValueOrDefault().Key;
             MainWindow._MainWindow.arc.VolumeFlowUnitValue = -1;
             MainWindow._MainWindow.UserDropDownClosed(iiVolumeFlow, "cbVolumeFlow", delegate (float x)
             {
@@ -220,7 +220,7 @@ namespace Lorvanex.UI
         {
             if (cbMassUnit.SelectedItem == null)
                 return;
-            int iiMassUnit = (int)(cbMassUnit.SelectedItem as KeyValuePair<int, string>?).GetValueOrDefault().Key;
+            int iiMassUnit = (cbMassUnit.SelectedItem as KeyValuePair<int, string>?).GetValueOrDefault().Key;
             MainWindow._MainWindow.arc.MassUnitValue = -1;
             MainWindow._MainWindow.UserDropDownClosed(iiMassUnit, "cbMassUnit", delegate (float x)
             {
@@ -236,7 +236,7 @@ namespace Lorvanex.UI
         {
             if (cbMassFlow.SelectedItem == null)
                 return;
-            int iiMassFlow = (int)(cbMassFlow.SelectedItem as KeyValuePair<int, string>?).GetValueOrDefault().Key;
+            int iiMassFlow = (cbMassFlow.SelectedItem as KeyValuePair<int, string>?).GetValueOrDefault().Key;
             MainWindow._MainWindow.arc.MassFlowUnitValue = -1;
             MainWindow._MainWindow.UserDropDownClosed(iiMassFlow, "cbMassFlow", delegate (float x)
             {
@@ -252,7 +252,7 @@ namespace Lorvanex.UI
         {
             if (cbPressureUnit.SelectedItem == null)
                 return;
-            int iiPressureUnit = (int)(cbPressureUnit.SelectedItem as KeyValuePair<int, string>?).GetValueOrDefault().Key;
+            int iiPressureUnit = (cbPressureUnit.SelectedItem as KeyValuePair<int, string>?).GetValueOrDefault().Key;
             MainWindow._MainWindow.arc.PressureUnitValue = -1;
             MainWindow._MainWindow.UserDropDownClosed(iiPressureUnit, "cbPressureUnit", delegate (float x)
             {
@@ -268,7 +268,7 @@ namespace Lorvanex.UI
         {
             if (cbTemperatureUnit.SelectedItem == null)
                 return;
-            int iiTemperatureUnit = (int)(cbTemperatureUnit.SelectedItem as KeyValuePair<int, string>?).GetValueOrDefault().Key;
+            int iiTemperatureUnit = (cbTemperatureUnit.SelectedItem as KeyValuePair<int, string>?).GetValueOrDefault().Key;
             MainWindow._MainWindow.arc.TemperatureUnitValue = -1;
             MainWindow._MainWindow.UserDropDownClosed(iiTemperatureUnit, "cbTemperatureUnit", delegate (float x)
             {
@@ -285,7 +285,7 @@ namespace Lorvanex.UI
         {
             if (cbSystemConfiguration.SelectedItem == null)
                 return;
-            int iiSystemConfiguration = (int)(cbSystemConfiguration.SelectedItem as KeyValuePair<int, string>?).GetValueOrDefault().Key;
+            int iiSystemConfiguration = (cbSystemConfiguration.SelectedItem as KeyValuePair<int, string>?).GetValueOrDefault().Key;
             MainWindow._MainWindow.arc.SystemConfiguration = -1;
             MainWindow._MainWindow.UserDropDownClosed(iiSystemConfiguration, "iSystemConfiguration", delegate (float x)
             {
@@ -567,9 +567,7 @@ namespace Lorvanex.UI
                                         string cmd4 = CommsManager.Instance.GetModbuxCmdManual(addr, 16, 1, data2send);
                                         CommsManager.Instance.WriteRead(cmd4, 8, out dummTelUnitConf);
 
-                                        string buffer = data2send;
-
-                                        data = CommsManager.Instance.VerifyRawAddress(addr, 3, 1, buffer);
+                                        data = CommsManager.Instance.VerifyRawAddress(addr, 3, 1, data2send);
                                     }
                                     else
                                     {
