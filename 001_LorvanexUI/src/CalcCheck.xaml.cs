@@ -271,7 +271,7 @@ namespace Lorvanex.UI
             // instead.
             isFirstStagePassed = (bool)e.Result;
             string logColor;
-            if ((bool)e.Result)
+            if (isFirstStagePassed)
             {
                 logColor = "green";
                 logger.LogLine("*****Calculation Check Passed*****", true);
@@ -366,7 +366,7 @@ namespace Lorvanex.UI
         {
             isSecondStagePassed = (bool)e.Result;
             string logColor;
-            if ((bool)e.Result)
+            if (isSecondStagePassed)
             {
                 logColor = "green";
                 logger.LogLine("*****Totalizers Check Passed*****", true);
