@@ -333,8 +333,7 @@ namespace Lorvanex.UI
                 // as it was left by the previous limit.
                 foreach (var limit in limits)
                 {
-                    var parameterName = fgmParameter.name;
-                    if (limit.name == parameterName)
+                    if (limit.name == fgmParameter.name)
                     {
                         // A value counts as out of range when it equals either bound, because both
                         // comparisons are strict. A NaN value also fails both tests and is
@@ -389,12 +388,12 @@ namespace Lorvanex.UI
             {                
                 cmd = calBoxComPort.GetModbuxCmdPfx(registerToRead, MODBUS_CMDS.WRITE, 1, valueToWrite, 1);
                 byte[] result;
-                calBoxComPort.WriteRead(cmd, 8, out result);
+                calBoxComPort.WriteRead(cmd, COMMCMD.LEN_08, out result);
                 Thread.Sleep(500);
                 // A write counts as done only when reading the register back returns exactly the
                 // value written. The float equality test means any rounding on the device side
                 // makes every try fail.
-                var receivedValue = calBoxComPort.Verify(registerToRead, 3, 1, valueToWrite);
+                var receivedValue = calBoxComPort.Verify(registerToRead, MODBUS_CMDS.READ, 1, valueToWrite);
                 Thread.Sleep(500);
                 if (receivedValue == valueToWrite)
                 {
@@ -745,7 +744,7 @@ namespace Lorvanex.UI
             do
             {   
                 cmd = calBoxComPort.GetModbuxCmdPfx(registerToRead, MODBUS_CMDS.READ, 1, 1);
-                resultLength = 9;
+                resultLength = ModbuxReadCmds.ReadByte9;
                 byte[] result;
                 calBoxComPort.WriteRead(cmd, resultLength, out result);
                 // A short reply keeps the previous value (initially NaN) and marks the try as
