@@ -295,8 +295,7 @@ namespace Lorvanex.UI
             // The slave id is stored as a decimal string and sent as two uppercase hex digits,
             // e.g. "17" becomes "11". int.Parse throws on a non-numeric id.
             string slaveIdChar = int.Parse(MainWindow._MainWindow.arc.slaveId).ToString("X2");
-            string rawFrame = slaveIdChar + RawFrames[(int)type];
-            string frameWithCRC = Modbus.AddCRC(rawFrame);
+            string frameWithCRC = Modbus.AddCRC(slaveIdChar + RawFrames[(int)type]);
             // type is passed along with the frame, presumably so the reader can pick the matching
             // terminator in endOfDownloadedSignal.
             byte[] bytes = CommsManager.Instance.ReadSignalBlock(frameWithCRC, type);
