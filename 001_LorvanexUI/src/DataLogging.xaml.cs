@@ -104,8 +104,7 @@ namespace Lorvanex.UI
                             // show activity. It is cleared only if log_line returns without
                             // throwing.
                             MainWindow._MainWindow.arc.IsBlinking = true;
-                            var tmp_line = MainWindow._MainWindow.SelectRegistersModal.log_line();
-                            log_output +=  tmp_line + "\r\n";
+                            log_output +=  MainWindow._MainWindow.SelectRegistersModal.log_line() + "\r\n";
                             // TextInformation is called with 9 and then 0 after each sample. The
                             // order is kept as it stands.
                             CommsManager.Instance.TextInformation(9);
