@@ -89,8 +89,8 @@ namespace Lorvanex.UI
         }
 
         /// <summary>
-        /// Returns 999 as a sentinel when there are fewer than two digits; SelectFile checks for it
-        /// at 180.
+        /// Returns 999 as a sentinel when there are fewer than two digits; SelectFile checks for
+        /// it.
         /// </summary>
         private double getFirmwareVersionNumberFromFilename(string fileName)
         {
@@ -356,7 +356,7 @@ namespace Lorvanex.UI
             // method.
             MainWindow._MainWindow.arc.IsBlinking = true;
             CommsManager.Instance.TextInformation(1);
-            // The value returned here must be handed back to AnalyzeComEnd at 358.
+            // The value returned here must be handed back to AnalyzeComEnd at the end.
             int modulo = CommsManager.Instance.AnalyzeComStart();
 
             // This requests register registerName with function code 3 (read holding registers)
