@@ -88,9 +88,9 @@ namespace Lorvanex.UI
                         try
                         {
                             byte[] readData;
-                            CommsManager.Instance.WriteRead(cmd, 8, out readData);
+                            CommsManager.Instance.WriteRead(cmd, COMMCMD.LEN_08, out readData);
                             Thread.Sleep(1000);
-                            string value = CommsManager.Instance.Verify("cbBaudRate", ModbusCommand.ReadHoldingRegisters, ScaledFloatType.dcs_comm, (string)str);
+                            string value = CommsManager.Instance.Verify("cbBaudRate", ModbusCommand.ReadHoldingRegisters, ScaledFloatType.dcs_comm, str);
                             if (!int.TryParse(value, out int i) || (i > 115200) || (i < 1200))
                             {
                                 Dispatcher.BeginInvoke(new Action(() => (sender as RadComboBox).SelectedIndex = -1));
@@ -230,7 +230,7 @@ namespace Lorvanex.UI
                 {
                     string cmd = CommsManager.Instance.GetModbuxCmdPfx("tbServicePortSlaveAddress", ModbusCommand.WriteSingleRegister, ScaledFloatType.dcs_comm, fValue);
                     byte[] readData;
-                    CommsManager.Instance.WriteRead(cmd, 8, out readData);
+                    CommsManager.Instance.WriteRead(cmd, COMMCMD.LEN_08, out readData);
 
                     string slaveId = MainWindow._MainWindow.arc.slaveId;
                     // The read-back has to go to the new address, so slaveId is switched before
@@ -344,7 +344,7 @@ namespace Lorvanex.UI
                         // The configuration word is unpacked into its five fields, and only the
                         // field named by parameter is replaced. The other four are written back
                         // with the values just read, so one change does not reset the rest.
-                        CommsManager.Instance.DecryptDCSConfigurationValue((int)r, out Int32 slave, out Int32 order, out Int32 spacing, out Int32 size, out Int32 mode);
+                        CommsManager.Instance.DecryptDCSConfigurationValue(r, out Int32 slave, out Int32 order, out Int32 spacing, out Int32 size, out Int32 mode);
                         switch (parameter)
                         {
                             case "slave":
@@ -391,7 +391,7 @@ namespace Lorvanex.UI
                             MessageBox.Show(Lorvanex.UI.Properties.Resources.ModbusConfigMessage4);
                             return; 
                         }
-                        CommsManager.Instance.DecryptDCSConfigurationValue((int)r, out slave, out order, out spacing, out size, out mode);
+                        CommsManager.Instance.DecryptDCSConfigurationValue(r, out slave, out order, out spacing, out size, out mode);
                         MainWindow._MainWindow.arc.DCSSlaveAddress = slave.ToString();
                         MainWindow._MainWindow.arc.DCSByteOrdering = order;
                         MainWindow._MainWindow.arc.DCSRegisterSpacing = spacing;
@@ -455,7 +455,7 @@ namespace Lorvanex.UI
                         // Frame format works the same way: read the word, replace one field, write
                         // it back. An unknown setting shows a message but still writes the word
                         // back unchanged.
-                        CommsManager.Instance.DecryptDCSFrameFormat((int)frameFormat, out int Txdelay, out int termination, out int parity, out int data, out int stop);
+                        CommsManager.Instance.DecryptDCSFrameFormat(frameFormat, out int Txdelay, out int termination, out int parity, out int data, out int stop);
                         switch (setting)
                         {
                             case "Txdelay":
@@ -523,7 +523,7 @@ namespace Lorvanex.UI
                             MessageBox.Show(Lorvanex.UI.Properties.Resources.ModbusConfigMessage6);
                             return;
                         }
-                        CommsManager.Instance.DecryptDCSFrameFormat((int)frameFormat, out Txdelay, out termination, out parity, out data, out stop);
+                        CommsManager.Instance.DecryptDCSFrameFormat(frameFormat, out Txdelay, out termination, out parity, out data, out stop);
                         MainWindow._MainWindow.arc.DCSParity = parity;
                         MainWindow._MainWindow.arc.DCSTerminationEnabled = Convert.ToBoolean(termination);
                         MainWindow._MainWindow.arc.DCSTxEnableDelay = Txdelay.ToString();
@@ -591,11 +591,11 @@ namespace Lorvanex.UI
             // first simple tbModbusEnabled
             string cmd = CommsManager.Instance.GetModbuxCmdPfx("cbxoutputenable", ModbusCommand.ReadHoldingRegisters, ScaledFloatType.dcs_comm, -1);
             byte[] readData;
-            CommsManager.Instance.WriteRead(cmd, 9, out readData);
+            CommsManager.Instance.WriteRead(cmd, ModbuxReadCmds.ReadByte9, out readData);
             // A reply shorter than requested is skipped, so these fields keep their old values.
             // Each float starts at offset 3, after the response header, and the fields follow at
             // 4-byte steps.
-            if (readData.Length >= 9)
+            if (readData.Length >= ModbuxReadCmds.ReadByte9)
             {
                 float outputEnables = BitConverter.ToSingle(readData, 3);
                 RefreshFunc.RefreshOutputEnable(outputEnables);
