@@ -402,7 +402,7 @@ namespace Lorvanex.UI
 
             // A register value at or above the minimum means no upload is needed. Start is kept
             // disabled and calibration is unlocked directly.
-            if ((float)e.Result >= minDSPVersion)
+            if (f >= minDSPVersion)
             {
                 logger.LogLine(String.Format("DSP version read from register({0}) fulfil minimum version requirement({1})", f, minDSPVersion), true);
 
