@@ -17,8 +17,7 @@ namespace Lorvanex.UI
         public ConfigurationSummary()
         {
             InitializeComponent();
-            DateTime ddt = DateTime.Now;
-            logger = new Logger(outputFolder + String.Format("log_{0:yyyyMMdd_hhmmsstt}.txt", ddt));
+            logger = new Logger(outputFolder + String.Format("log_{0:yyyyMMdd_hhmmsstt}.txt", DateTime.Now));
 
         }
 
