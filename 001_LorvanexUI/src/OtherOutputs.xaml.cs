@@ -692,8 +692,7 @@ namespace Lorvanex.UI
             int i = 0;
             foreach (var item in strVariables)
             {
-                Arc.aout rv = new Arc.aout { regVal = intVariables[i], measure = item };
-                variables.Add(rv);
+                variables.Add(new Arc.aout { regVal = intVariables[i], measure = item });
                 i++;
             }
             return variables;
