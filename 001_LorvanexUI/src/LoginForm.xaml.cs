@@ -408,8 +408,7 @@ namespace Lorvanex.UI
             var maxcnt = 2;
             do
             {
-                var success = TrySetSlaveAddress();
-                if (success)
+                if (TrySetSlaveAddress())
                     return true;
 
                 Thread.Sleep(50);
