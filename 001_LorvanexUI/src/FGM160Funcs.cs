@@ -3286,8 +3286,7 @@ namespace Lorvanex.UI
                     // Any integer modulo 1 is 0, so the progress bar is updated for every page.
                     if (pagenumber % 1 == 0)
                     {
-                        var tmp = pagenumber;
-                        UF.SetProgressBarValue(tmp);
+                        UF.SetProgressBarValue(pagenumber);
 
                         if ((pagenumber >= pagecount) && !finished)
                         {
@@ -3405,8 +3404,7 @@ namespace Lorvanex.UI
                     int bytesToRead = 1 + 2 + 1 + 1 * 2 + 2;
                     byte[] testData;
                     comport.WriteRead(cmdStr, bytesToRead, out testData);
-                    float temp = comport.Verify(registerToCheck, 3, 1, backedUpValue);
-                    if (temp == backedUpValue)
+                    if (comport.Verify(registerToCheck, 3, 1, backedUpValue) == backedUpValue)
                     {
                         logger.LogLine(string.Format("Register {0} was saved correctly to FGM with backed up value: {1}",
                             comport.Cmd.ModbusCmd[registerToCheck], backedUpValue));
@@ -3568,8 +3566,7 @@ namespace Lorvanex.UI
             try
             {
                 UploadDSP.IntelHexToByte(ldrFile, out _byteData, out _byteDataSize);
-                var buffer = _byteData;
-                var registerFileContent = Encoding.UTF8.GetString(buffer);
+                var registerFileContent = Encoding.UTF8.GetString(_byteData);
 
                 start = registerFileContent.IndexOf(before) + before.Length;
                 end = registerFileContent.IndexOf(after, start);
