@@ -267,9 +267,9 @@ namespace Lorvanex.UI
 
         private void bgwFirstStage_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-            // e.Result is set to a bool in DoWork. If DoWork throws, reading e.Result throws
-            // instead.
-            isFirstStagePassed = (bool)e.Result;
+            // e.Result is set to a bool in DoWork. A DoWork that threw counts as failed, as its
+            // e.Result cannot be read.
+            isFirstStagePassed = e.Error == null && (bool)e.Result;
             string logColor;
             if (isFirstStagePassed)
             {
@@ -364,7 +364,7 @@ namespace Lorvanex.UI
 
         private void bgwSecondStage_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
-            isSecondStagePassed = (bool)e.Result;
+            isSecondStagePassed = e.Error == null && (bool)e.Result;
             string logColor;
             if (isSecondStagePassed)
             {
