@@ -258,10 +258,10 @@ public partial class Calibration
         this.pbQualityCheck.IsIndeterminate = false;
         // The toggle buttons use three states: null while a step runs, false on success, and true
         // on failure.
-        this.tbComCheck.IsChecked = (bool)e.Result == false;
+        this.tbComCheck.IsChecked = e.Error != null || (bool)e.Result == false;
     }));
 
-        if ((bool)e.Result)
+        if (e.Error == null && (bool)e.Result)
         {
             this.Calbox.isComPortWorking = true;
         }
@@ -338,7 +338,7 @@ public partial class Calibration
 
     private void bgwUploadDataFromFgm_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
-        bool isResultOk = (bool)e.Result;
+        bool isResultOk = e.Error == null && (bool)e.Result;
 
         this.Dispatcher.BeginInvoke(
                                     new Action(() =>
@@ -480,7 +480,7 @@ public partial class Calibration
 
     private void bgwFirstStage_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
-        bool isResultOk = (bool)e.Result;
+        bool isResultOk = e.Error == null && (bool)e.Result;
 
         this.Dispatcher.BeginInvoke(
                                     new Action(() =>
@@ -572,7 +572,7 @@ public partial class Calibration
 
     private void bgwSecondStage_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
-        bool isResultOk = (bool)e.Result;
+        bool isResultOk = e.Error == null && (bool)e.Result;
 
         this.Dispatcher.BeginInvoke(
                                     new Action(() =>
@@ -1020,7 +1020,7 @@ public partial class Calibration
 
     private void bgwThirdStage_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
     {
-        bool isResultOk = (bool)e.Result;
+        bool isResultOk = e.Error == null && (bool)e.Result;
 
         this.Dispatcher.BeginInvoke(
                                     new Action(() =>
