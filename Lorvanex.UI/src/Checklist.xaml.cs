@@ -326,7 +326,7 @@ namespace Lorvanex.UI
                 this.pbQualityCheck.IsIndeterminate = false;
                 // Sets the switch from the check result; the Checked or Unchecked event that
                 // follows re-runs the save-button rule.
-                this.rtsbCheckbox4.IsChecked = (bool)e.Result;
+                this.rtsbCheckbox4.IsChecked = e.Error == null && (bool)e.Result;
                 this.bButton4.IsEnabled = true;
             }));
         }
