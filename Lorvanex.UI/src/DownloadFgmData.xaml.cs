@@ -413,8 +413,9 @@ namespace Lorvanex.UI
             string caseName = this.Name;
             string newButtonColor;
 
-            // Result is always a bool, set on the last line of bgw_DoWork.
-            if ((bool)e.Result) 
+            // Result is a bool, set on the last line of bgw_DoWork; a DoWork that threw counts as
+            // failed.
+            if (e.Error == null && (bool)e.Result) 
             {
                 newButtonColor = "green";
                 // The control's x:Name decides which next-step button on the parent this result
