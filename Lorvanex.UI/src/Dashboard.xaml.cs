@@ -75,8 +75,8 @@ namespace Lorvanex.UI
         /// </summary>
         public void SetupScreen()
         {
-            double.TryParse(MainWindow._MainWindow.arc.tbQoSWarning, out double qosW);
-            double.TryParse(MainWindow._MainWindow.arc.tbQoSAlarm, out double qosA);
+            double.TryParse(MainWindow._MainWindow.arc.tbQoSWarning, NumberStyles.Float, CultureInfo.InvariantCulture, out double qosW);
+            double.TryParse(MainWindow._MainWindow.arc.tbQoSAlarm, NumberStyles.Float, CultureInfo.InvariantCulture, out double qosA);
 
             GaugeRangeLow1.Min = 0;
             GaugeRangeLow1.Max = qosW;
@@ -89,8 +89,8 @@ namespace Lorvanex.UI
 
             if (MainWindow._MainWindow.arc.System2Visible == Visibility.Visible)
             {
-                double.TryParse(MainWindow._MainWindow.arc.tbQoSWarning2, out double qosW2);
-                double.TryParse(MainWindow._MainWindow.arc.tbQoSAlarm2, out double qosA2);
+                double.TryParse(MainWindow._MainWindow.arc.tbQoSWarning2, NumberStyles.Float, CultureInfo.InvariantCulture, out double qosW2);
+                double.TryParse(MainWindow._MainWindow.arc.tbQoSAlarm2, NumberStyles.Float, CultureInfo.InvariantCulture, out double qosA2);
 
                 GaugeRangeLow2.Min = 0;
                 GaugeRangeLow2.Max = qosW2;
