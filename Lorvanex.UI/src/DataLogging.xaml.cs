@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -92,9 +93,9 @@ namespace Lorvanex.UI
                         double time_of_update = 0.0;
                         // The update rate arrives as text. If it cannot be parsed, TryParse fails
                         // and the rate falls back to 0, so a row is written once more than one
-                        // second has passed. Parsing follows the current culture's decimal
-                        // separator.
-                        if(!Double.TryParse(MainWindow._MainWindow.arc.Tbusupdaterate, out time_of_update))
+                        // second has passed. The rate is parsed with the invariant culture it
+                        // is written in.
+                        if(!Double.TryParse(MainWindow._MainWindow.arc.Tbusupdaterate, NumberStyles.Float, CultureInfo.InvariantCulture, out time_of_update))
                         {
                             time_of_update = 0;
                         }
