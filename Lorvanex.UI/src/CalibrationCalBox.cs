@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO.Ports;
 using System.Linq;
 using System.Threading;
@@ -134,7 +135,7 @@ namespace Lorvanex.UI
                     float value;
                     // Only lines whose second field parses as a number are applied; unknown names
                     // are logged and skipped.
-                    if (splitted.Length >= 2 && float.TryParse(splitted[1], out value))
+                    if (splitted.Length >= 2 && float.TryParse(splitted[1], NumberStyles.Float, CultureInfo.InvariantCulture, out value))
                     {
                         UpdateMonitoringParameter(splitted[0], splitted[1], logger);
                     }
@@ -166,7 +167,7 @@ namespace Lorvanex.UI
                 {
                     var splitted = line.Split(";".ToCharArray(),StringSplitOptions.RemoveEmptyEntries);
                     float value;
-                    if (splitted.Length >= 2 && float.TryParse(splitted[1], out value))
+                    if (splitted.Length >= 2 && float.TryParse(splitted[1], NumberStyles.Float, CultureInfo.InvariantCulture, out value))
                     {
                         UpdateCableDelays(splitted[0], splitted[1], logger);
                     }
@@ -191,7 +192,7 @@ namespace Lorvanex.UI
             float value;
             // A value that does not parse is stored as 0, but callers only pass values that
             // already parsed.
-            float.TryParse(valueAsString, out value);
+            float.TryParse(valueAsString, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
             switch (name)
             {
                 case "ChUpDelayValue":
@@ -273,7 +274,7 @@ namespace Lorvanex.UI
         {
             var updateSuccedded = true;
             float value;
-            float.TryParse(valueAsString, out value);
+            float.TryParse(valueAsString, NumberStyles.Float, CultureInfo.InvariantCulture, out value);
             switch (name)
             {
                 case "timeMin":
@@ -422,7 +423,7 @@ namespace Lorvanex.UI
             {
                 var splitted = line.Split(";".ToCharArray(),StringSplitOptions.RemoveEmptyEntries);
                 float value;
-                if (splitted.Length >= 2 && float.TryParse(splitted[1], out value))
+                if (splitted.Length >= 2 && float.TryParse(splitted[1], NumberStyles.Float, CultureInfo.InvariantCulture, out value))
                 {
                     values.Add(new FgmParameter(splitted[0], splitted[1], logger));
                 }
@@ -444,9 +445,9 @@ namespace Lorvanex.UI
                     // the box's Modbus command table. A failure is only logged, and the object is
                     // still built and used.
                     parametersReadSuccessfullu = int.TryParse(modeAsString, out this.mode);
-                    float.TryParse(minValueAsString, out this.minValue);
-                    parametersReadSuccessfullu &= float.TryParse(minValueAsString, out this.minValue);
-                    parametersReadSuccessfullu &= float.TryParse(maxValueAsString, out this.maxValue);
+                    float.TryParse(minValueAsString, NumberStyles.Float, CultureInfo.InvariantCulture, out this.minValue);
+                    parametersReadSuccessfullu &= float.TryParse(minValueAsString, NumberStyles.Float, CultureInfo.InvariantCulture, out this.minValue);
+                    parametersReadSuccessfullu &= float.TryParse(maxValueAsString, NumberStyles.Float, CultureInfo.InvariantCulture, out this.maxValue);
                     parametersReadSuccessfullu &= CommsManager.InstanceCalBox.Cmd.ModbusCmd.TryGetValue(name, out this.address);
                 }
                 catch(Exception ex)
@@ -481,7 +482,7 @@ namespace Lorvanex.UI
                     logger.LogLine($"Try to read FGM parameter:\nname: {name}; value{valueAsString}");
                     this.name = name;
                     // An unparsable value leaves value at 0; this is only logged.
-                    parametersReadSuccessfullu = float.TryParse(valueAsString, out this.value);
+                    parametersReadSuccessfullu = float.TryParse(valueAsString, NumberStyles.Float, CultureInfo.InvariantCulture, out this.value);
                 }
                 catch (Exception ex)
                 {
