@@ -3155,12 +3155,11 @@ namespace Lorvanex.UI
 
             logger.LogLine("Start to upload new DSP FW to FGM");
             // The DSP software type is sent as 0x14 in every page header.
-            UploadFirmware(slave_id: Convert.ToInt16(MainWindow._MainWindow.arc.slaveId, CultureInfo.InvariantCulture),
+            if (!UploadFirmware(slave_id: Convert.ToInt16(MainWindow._MainWindow.arc.slaveId, CultureInfo.InvariantCulture),
                             software_type: 0x14,
                             verify_file: true,
                             UF: UF,
-                            logger: logger);
-            if (_uploadFailed)
+                            logger: logger))
             {
                 wasSuccessful = false;
             }
@@ -3169,14 +3168,17 @@ namespace Lorvanex.UI
         static byte[] _byteData;
         static int _byteDataSize;
         static string _fpath;
-        static bool _uploadFailed;
 
-        private static void UploadFirmware(int slave_id, int software_type, bool verify_file, UploadFirmware UF, Logger logger)
+        /// <summary>
+        /// Returns false when a page was not accepted; the upload stops there.
+        /// </summary>
+        private static bool UploadFirmware(int slave_id, int software_type, bool verify_file, UploadFirmware UF, Logger logger)
         {
             bool bTemp;
             string sTemp;
             TrytoOpenCOMPort(logger, CommsManager.Instance, out bTemp, out sTemp); // check and open COM port
             UF.SetProgressBarIsIndeterminate(false);
+            bool uploadFailed = false;
             // The whole page sequence runs under the port lock, so other users of ComPortLock wait
             // until the upload finishes.
             lock (CommsManager.Instance.ComPortLock)
@@ -3184,7 +3186,6 @@ namespace Lorvanex.UI
                 int pagelen = 240;
                 int offset = 0;
                 bool finished = false;
-                _uploadFailed = false;
                 // The division is integer division, so Ceiling changes nothing here. The remainder
                 // check on the next line does the rounding up. For example, 1000 bytes gives
                 // 1000/240 = 4, the remainder 40 adds one, and the result is 5 pages.
@@ -3278,7 +3279,7 @@ namespace Lorvanex.UI
                     if ((retryCount == numberOfRetries) || respData.Length != 9 || !pageaccepted)
                     {
                         MessageBox.Show($"{Resources.UploadDSP5} {pagenumber}");
-                        _uploadFailed = true;
+                        uploadFailed = true;
                         break;
                     }
                     offset = offset + pagelen;
@@ -3299,6 +3300,7 @@ namespace Lorvanex.UI
                 }
             }
             CommsManager.Instance.ClosePort(true);
+            return !uploadFailed;
         }
 
         #endregion
