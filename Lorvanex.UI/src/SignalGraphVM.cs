@@ -395,12 +395,10 @@ namespace Lorvanex.UI
             };
             bw.RunWorkerCompleted += (ss, ee) =>
             {
-                if (ee.Error == null) return;
-                Debug.WriteLine(ee.Error);
-                dispatcher.BeginInvoke(new Action(() =>
+                if (ee.Error != null)
                 {
-                    IsDownloading = false;
-                }));
+                    dispatcher.BeginInvoke(new Action(() => { IsDownloading = false; }));
+                }
             };
             bw.RunWorkerAsync();
         }
