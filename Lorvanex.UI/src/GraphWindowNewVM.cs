@@ -33,8 +33,8 @@ namespace Lorvanex.UI {
         }
 
         public GraphWindowNewVM() {
-            // The hard-coded indices in the selector methods depend on this order; ControlIndex
-            // lists the same positions.
+            // The selector methods pick controls by ControlIndex, which lists the positions of
+            // this order.
             controlsList = new List<UserControl> {
                 new SignalDashboard(){SignalType = SignalHandler.SignalType.Chirp_CH1, DataContext = new SignalGraphVM()},
                 new SignalDashboard(){SignalType = SignalHandler.SignalType.Chirp_CH2, DataContext = new SignalGraphVM()},
