@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.IO;
 using System.Threading;
 using Lorvanex.UI;
 using Xunit;
@@ -16,10 +15,8 @@ namespace Lorvanex.Tests
         [Fact]
         public void LoggedReadingComesBackUnderADecimalCommaCulture()
         {
-            if (File.Exists(DataLayer.databaseFile))
-                File.Delete(DataLayer.databaseFile);
+            UserStoreTests.FreshDatabase();
             var dataLayer = new DataLayer();
-            dataLayer.CheckTheDatabaseExists();
             var culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("fr-FR");
             try

@@ -10,7 +10,7 @@ namespace Lorvanex.Tests
     [Collection("Database")]
     public class UserStoreTests
     {
-        private static void FreshDatabase()
+        internal static void FreshDatabase()
         {
             if (File.Exists(DataLayer.databaseFile))
                 File.Delete(DataLayer.databaseFile);
