@@ -183,9 +183,9 @@ namespace Lorvanex.UI
                         //--- get data for Live values in Dashboard
                         cmd = CommsManager.Instance.GetModbuxCmdPfx("tbStdVolumeFlow", 3, 31, -1);
                         CommsManager.Instance.WriteRead(cmd, 129, out response);
-                        // The guard is 57 bytes, yet the reads go up to offset 95, which needs 99
-                        // bytes. Keep the guard at least offset + 4 when adding fields.
-                        if(response.Length >= 36 + 21)
+                        // The guard is the whole 31-float reply, which covers the reads up to
+                        // offset 95. Keep the guard at least offset + 4 when adding fields.
+                        if(response.Length >= 129)
                         {
                             // Offsets 3, 7, 11 and 15 are the first four floats after the 3-byte
                             // reply header. 51 and 55 are floats 13 and 14, 63 is float 16, and 91
@@ -289,10 +289,9 @@ namespace Lorvanex.UI
                         //--- get data for QoSWarning and QoSAlarm
                         cmd = CommsManager.Instance.GetModbuxCmdPfx("tbQoSAlarm", 3, 3, -1);
                         CommsManager.Instance.WriteRead(cmd, 17, out response);
-                        // This asks for 17 bytes but checks only 13. That covers reads at 3, 7 and
-                        // 11 (11 + 4 = 15 is still under 17 only when the full reply arrives). A
-                        // reply between 13 and 14 bytes would throw on the third read.
-                        if (response.Length >= 13)
+                        // The guard is the whole 17-byte reply, which covers the reads at 3, 7
+                        // and 11.
+                        if (response.Length >= 17)
                         {
                             regData = BitConverter.ToSingle(response, 3);
                             MainWindow._MainWindow.arc.tbQoSAlarm = regData.ToString(CultureInfo.InvariantCulture);
@@ -309,7 +308,7 @@ namespace Lorvanex.UI
                             //--- get data for QoSWarning and QoSAlarm
                             cmd = CommsManager.Instance.GetModbuxCmdPfx("tbQoSAlarm2", 3, 3, -1);
                             CommsManager.Instance.WriteRead(cmd, 17, out response);
-                            if (response.Length >= 13)
+                            if (response.Length >= 17)
                             {
                                 regData = BitConverter.ToSingle(response, 3);
                                 MainWindow._MainWindow.arc.tbQoSAlarm2 = regData.ToString(CultureInfo.InvariantCulture);
@@ -360,9 +359,8 @@ namespace Lorvanex.UI
                             cmd = CommsManager.Instance.GetModbuxCmdPfx("tbStdVolumeFlow", 3, 14, -1);
                             CommsManager.Instance.WriteRead(cmd, 61, out response);
                             // The request is 14 registers (61 bytes), and the highest read at
-                            // offset 55 needs 59 bytes. A 57-byte guard lets a 57- or 58-byte
-                            // reply reach that read.
-                            if (response.Length >= 57)
+                            // offset 55 needs 59 bytes, which the 61-byte guard covers.
+                            if (response.Length >= 61)
                             {
                                 regData = BitConverter.ToSingle(response, 3);
                                 MainWindow._MainWindow.arc.stdVolumeFlow = regData.ToString("######0.00");
@@ -447,7 +445,7 @@ namespace Lorvanex.UI
                             //--- get data for QoSWarning and QoSAlarm
                             cmd = CommsManager.Instance.GetModbuxCmdPfx("tbQoSAlarm", 3, 3, -1);
                             CommsManager.Instance.WriteRead(cmd, 17, out response);
-                            if (response.Length >= 13)
+                            if (response.Length >= 17)
                             {
                                 regData = BitConverter.ToSingle(response, 3);
                                 MainWindow._MainWindow.arc.tbQoSAlarm = regData.ToString(CultureInfo.InvariantCulture);
@@ -470,7 +468,7 @@ namespace Lorvanex.UI
                                 //--- get data for QoSWarning and QoSAlarm
                                 cmd = CommsManager.Instance.GetModbuxCmdPfx("tbQoSAlarm2", 3, 3, -1);
                                 CommsManager.Instance.WriteRead(cmd, 17, out response);
-                                if (response.Length >= 13)
+                                if (response.Length >= 17)
                                 {
                                     regData = BitConverter.ToSingle(response, 3);
                                     MainWindow._MainWindow.arc.tbQoSAlarm2 = regData.ToString(CultureInfo.InvariantCulture);
@@ -755,8 +753,8 @@ namespace Lorvanex.UI
             //--- get data for Std Volume Flow etc.
             cmd = CommsManager.Instance.GetModbuxCmdPfx("tbStdVolumeFlow", 3, 31, -1);
             CommsManager.Instance.WriteRead(cmd, 129, out response);
-            // The same 57-byte guard covers reads up to offset 95. The required length is 99.
-            if (response.Length >= 36 + 21)
+            // The same whole-reply guard covers reads up to offset 95.
+            if (response.Length >= 129)
             {
                 regData = BitConverter.ToSingle(response, 3);
                 MainWindow._MainWindow.arc.stdVolumeFlow = regData.ToString("######0.00");
@@ -851,7 +849,7 @@ namespace Lorvanex.UI
             //--- get data for QoSWarning and QoSAlarm
             cmd = CommsManager.Instance.GetModbuxCmdPfx("tbQoSAlarm", 3, 3, -1);
             CommsManager.Instance.WriteRead(cmd, 17, out response);
-            if (response.Length >= 13)
+            if (response.Length >= 17)
             {
                 regData = BitConverter.ToSingle(response, 3);
                 MainWindow._MainWindow.arc.tbQoSAlarm = regData.ToString(CultureInfo.InvariantCulture);
@@ -868,7 +866,7 @@ namespace Lorvanex.UI
                 //--- get data for QoSWarning and QoSAlarm
                 cmd = CommsManager.Instance.GetModbuxCmdPfx("tbQoSAlarm2", 3, 3, -1);
                 CommsManager.Instance.WriteRead(cmd, 17, out response);
-                if (response.Length >= 13)
+                if (response.Length >= 17)
                 {
                     regData = BitConverter.ToSingle(response, 3);
                     MainWindow._MainWindow.arc.tbQoSAlarm2 = regData.ToString(CultureInfo.InvariantCulture);
