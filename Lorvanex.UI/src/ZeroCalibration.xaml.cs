@@ -511,11 +511,19 @@ namespace Lorvanex.UI
         /// </summary>
         private void bCalculateVOS_Click(object sender, RoutedEventArgs e)
         {
-            string temperature = MainWindow._MainWindow.arc.TemperatureVosCalculator;
-            temperature = CommsManager.Instance.SetCorrectDecimalSeparator(temperature);
-            MainWindow._MainWindow.arc.TemperatureVosCalculator = temperature;
-            // Convert.ToSingle throws on text that does not parse, such as "Loading" or "Error".
-            tbVOS_calculated.Text = MainWindow._MainWindow.Voscalc.RecalculateSpeedOfSound(Convert.ToSingle(MainWindow._MainWindow.arc.TemperatureVosCalculator)).ToString("##0.00");
+            // An empty box, or text that does not parse, such as "Loading" or "Error", is told to
+            // the user and nothing is calculated.
+            try
+            {
+                string temperature = MainWindow._MainWindow.arc.TemperatureVosCalculator;
+                temperature = CommsManager.Instance.SetCorrectDecimalSeparator(temperature);
+                MainWindow._MainWindow.arc.TemperatureVosCalculator = temperature;
+                tbVOS_calculated.Text = MainWindow._MainWindow.Voscalc.RecalculateSpeedOfSound(Convert.ToSingle(MainWindow._MainWindow.arc.TemperatureVosCalculator)).ToString("##0.00");
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
         }
 
         /// <summary>
