@@ -328,11 +328,12 @@ namespace Lorvanex.UI
         {
             string fileContent;
             string fileName;
-            // The file chosen depends on whether the second system is visible.
+            // The file chosen depends on whether the second system is visible: "2" for two
+            // systems, "1" for one.
             if (MainWindow._MainWindow.arc.System2Visible == Visibility.Visible)
-                fileName = FileHelper.AssemblyDirectory + @"\zero_point_calibration1";
-            else
                 fileName = FileHelper.AssemblyDirectory + @"\zero_point_calibration2";
+            else
+                fileName = FileHelper.AssemblyDirectory + @"\zero_point_calibration1";
             // A missing or unreadable file is reported to the user, and nothing is sent to the
             // device.
             try
