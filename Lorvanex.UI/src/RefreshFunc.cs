@@ -100,12 +100,18 @@ namespace Lorvanex.UI
         /// <summary>
         /// The completion handler runs on the UI thread, so this is where screens can be rebuilt
         /// from the values parsed on the worker thread. It runs even if DoRefresh returned early or
-        /// threw.
+        /// threw; an error is shown and the blink and progress state DoRefresh left are cleared.
         /// </summary>
         private void RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
         {
             MainWindow._MainWindow.radBusyIndicator.IsBusy = false;
             MainWindow._MainWindow.arc.FetchLiveData = true;
+            if (e.Error != null)
+            {
+                MainWindow._MainWindow.arc.IsBlinking = false;
+                MainWindow._MainWindow.arc.pbRefreshValue = 0;
+                MessageBox.Show(e.Error.Message);
+            }
 
             CanRefresh = true;
 
