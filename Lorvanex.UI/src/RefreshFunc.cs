@@ -778,10 +778,16 @@ namespace Lorvanex.UI
                             float second = BitConverter.ToSingle(arr, j4 + 20);
 
                             // The DateTime constructor throws ArgumentOutOfRangeException for
-                            // out-of-range parts, for example a month of 0. Such an exception ends
-                            // the background pass.
-                            var dSDateTime = new DateTime((int)year, (int)month, (int)day, (int)hour, (int)minute, (int)second);
-                            MainWindow._MainWindow.arc.InstrumentDateTime = dSDateTime.ToString("HH:mm:ss dd.MM.yyyy");
+                            // out-of-range parts, for example a month of 0 from a cleared clock.
+                            // The old display is then kept and the pass goes on.
+                            try
+                            {
+                                var dSDateTime = new DateTime((int)year, (int)month, (int)day, (int)hour, (int)minute, (int)second);
+                                MainWindow._MainWindow.arc.InstrumentDateTime = dSDateTime.ToString("HH:mm:ss dd.MM.yyyy");
+                            }
+                            catch (ArgumentOutOfRangeException)
+                            {
+                            }
                         }
                     }
                     break;
