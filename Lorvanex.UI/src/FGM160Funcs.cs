@@ -4853,10 +4853,10 @@ namespace Lorvanex.UI
 
         #region Help functions
         /// <summary>
-        /// Passes when f1 is at least acceptedRatioPerc percent of f2. The test is one-sided: a
-        /// ratio above 100 also passes. With the default 99.8, 99.9 against 100 gives 99.9% and
-        /// passes, 100.1 against 100 gives 100.1% and passes, and 0.5 against 1 gives 50% and
-        /// fails.
+        /// Passes when f1 is at least acceptedRatioPerc percent of f2 and f2 at least
+        /// acceptedRatioPerc percent of f1. With the default 99.8, 99.9 against 100 gives 99.9% and
+        /// passes, 100.1 against 100 gives 100.1% and passes, 0.5 against 1 gives 50% and fails,
+        /// and 2 against 1 gives 200% and fails.
         /// </summary>
         public static bool areEqual(Logger logger, float f1, float f2, float acceptedRatioPerc = 99.8f)
         {
@@ -4868,7 +4868,7 @@ namespace Lorvanex.UI
             {
                 ratio = (f2 / f1) * 100;
             }
-            if (ratio >= acceptedRatioPerc)
+            if (ratio >= acceptedRatioPerc && ratio <= 10000 / acceptedRatioPerc)
             {
                 result = true;
             }

@@ -29,5 +29,18 @@ namespace Lorvanex.Tests
             Assert.Equal(-1, state.GetParameterValueDouble("cableLength", "other", "float"));
             Directory.Delete(dir, true);
         }
+
+        // The steps that save the meter's and the Zero Cal Box's values check each saved value
+        // against a fresh read with areEqual: a value far from the other, either way, differs.
+        [Fact]
+        public void SavedValueFarAboveOrBelowTheReadOneIsNotTakenAsEqual()
+        {
+            string log = Path.Combine(Path.GetTempPath(), "areequal-" + Guid.NewGuid() + ".txt");
+            var logger = new Logger(log);
+            Assert.True(FGM160Funcs.areEqual(logger, 100.1f, 100f));
+            Assert.False(FGM160Funcs.areEqual(logger, 200f, 100f));
+            Assert.False(FGM160Funcs.areEqual(logger, 1f, 0f));
+            File.Delete(log);
+        }
     }
 }
