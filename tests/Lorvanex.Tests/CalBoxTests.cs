@@ -30,10 +30,11 @@ namespace Lorvanex.Tests
             Directory.Delete(dir, true);
         }
 
-        // The steps that save the meter's and the Zero Cal Box's values check each saved value
-        // against a fresh read with areEqual: a value far from the other, either way, differs.
+        // The steps that save the meter's and the Zero Cal Box's values check each value read
+        // from the device against the one in the file with areEqual(read, saved): a read far
+        // above the saved value, or against a saved zero, differs.
         [Fact]
-        public void SavedValueFarAboveOrBelowTheReadOneIsNotTakenAsEqual()
+        public void ReadValueFarAboveTheSavedOneOrASavedZeroIsNotTakenAsEqual()
         {
             string log = Path.Combine(Path.GetTempPath(), "areequal-" + Guid.NewGuid() + ".txt");
             var logger = new Logger(log);
